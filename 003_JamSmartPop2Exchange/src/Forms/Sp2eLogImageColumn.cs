@@ -1,0 +1,17 @@
+using DevExpress.Xpf.Grid;
+using Jam.ComponentModel;
+using Jam.SmartPop2Exchange.Data;
+using Jam.SmartPop2Exchange.WPF;
+
+namespace Jam.SmartPop2Exchange.Forms
+{
+  /// <summary>
+  /// Binds the shared log image column to this service's log data and cell type.
+  /// </summary>
+  public class Sp2eLogImageColumn: LogImageColumn<Sp2eLogData, Sp2eLogImageCell>
+  {
+    public Sp2eLogImageColumn()
+    {
+    }
+  }
+}
