@@ -1,0 +1,36 @@
+using System;
+
+namespace Jam.IO
+{
+    /// <summary>
+    /// The system's special folders.
+    /// </summary>
+    public static class Paths
+    {
+        #region Enumerations
+
+        public enum SpecialFolder
+        {
+            CommonApplicationData,
+            ProgramFiles
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Returns the folder the way Windows states it in the environment (%ProgramData%,
+        /// %ProgramFiles%), else the framework's folder of that name.
+        /// </summary>
+        public static string GetFolderPath(SpecialFolder pFolder)
+        {
+            var lPath = Environment.GetEnvironmentVariable(pFolder == SpecialFolder.ProgramFiles ? "ProgramFiles" : "ProgramData");
+            if (!string.IsNullOrEmpty(lPath))
+                return lPath;
+            return Environment.GetFolderPath(pFolder == SpecialFolder.ProgramFiles ? Environment.SpecialFolder.ProgramFiles : Environment.SpecialFolder.CommonApplicationData);
+        }
+
+        #endregion
+    }
+}

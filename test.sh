@@ -1,0 +1,27 @@
+#!/usr/bin/env bash
+# The test command: installs what is missing (as root), builds the solution, starts the real
+# servers (servers.sh), runs every test with xunit's console runner under Mono and Xvfb, and stops
+# the servers. Exits non-zero when anything fails.
+set -u
+cd "$(dirname "$0")"
+need=""
+for p in mono-devel xvfb xauth spamd spamassassin; do
+  dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"
+done
+if [ -n "$need" ]; then
+  apt-get update -q && DEBIAN_FRONTEND=noninteractive apt-get install -y -q $need || exit 1
+fi
+dotnet build Jam.sln -c Release -nologo || exit 1
+
+work=$(mktemp -d /tmp/jam-test.XXXXXX)
+source ./servers.sh "$work" || { stop_servers; exit 1; }
+trap stop_servers EXIT
+
+packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+xvfb-run -a mono "$runner" tests/Jam.Tests/bin/Release/net48/Jam.Tests.dll -noshadow -parallel none | tee "$work/tests.log"
+status=${PIPESTATUS[0]}
+# The plain closing line: "N passed, N failed".
+sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' "$work/tests.log" | tail -1 |
+  { read -r t e f s && echo "$((t - e - f - s)) passed, $((e + f)) failed, $s skipped"; }
+exit "$status"
