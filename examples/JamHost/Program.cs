@@ -2,8 +2,11 @@
 // COM classes of the parts and calls them. This program creates them the same way and calls them
 // from its command line. Usage: see README.md.
 using System;
+using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using Jam.WcfSpamd;
+using SpamUtils;
 
 namespace Jam.Examples
 {
@@ -30,6 +33,13 @@ namespace Jam.Examples
                     var lLearned = JamSpamdHelper.Instance.TrainBayes(File.ReadAllBytes(pArgs[2]), pArgs[3] == "spam", pArgs.Length > 4 && pArgs[4] == "forget");
                     Console.WriteLine(lLearned ? "Learned." : "Not learned (already known, or spamd refused).");
                     return 0;
+                case "spam settings":
+                    return Settings(pArgs.Skip(2).ToArray());
+                case "spam locales":
+                    SaOkLocalesList.Reset();
+                    SaOkLocalesList.Parse(pArgs.Length > 2 ? pArgs[2] : string.Empty);
+                    Console.WriteLine("ok_locales " + SaOkLocalesList.Instance.BuildConfigValue());
+                    return 0;
                 case "spam shutdown":
                     JamSpamdHelper.Instance.ShutdownApplication();
                     Console.WriteLine("Shut down.");
@@ -38,9 +48,36 @@ namespace Jam.Examples
             return Usage();
         }
 
+        /// <summary>get NAME | set NAME VALUE...: a list takes one item an argument, the word list one word a line.</summary>
+        private static int Settings(string[] pArgs)
+        {
+            if (pArgs.Length < 2)
+                return Usage();
+            var lSettings = new SpamSettings();
+            var lName = pArgs[1];
+            if (pArgs[0] == "set" && pArgs.Length > 2)
+            {
+                var lValues = pArgs.Skip(2).ToArray();
+                var lType = lSettings.Properties[lName].PropertyType;
+                if (lType == typeof(StringCollection))
+                {
+                    var lList = new StringCollection();
+                    lList.AddRange(lValues);
+                    lSettings[lName] = lList;
+                }
+                else
+                    lSettings[lName] = Convert.ChangeType(string.Join(Environment.NewLine, lValues), lType, System.Globalization.CultureInfo.InvariantCulture);
+                lSettings.Save();
+                Console.WriteLine("Saved to " + SpamD.UserPrefsPath);
+            }
+            var lValue = lSettings[lName];
+            Console.WriteLine(lValue is StringCollection ? string.Join(Environment.NewLine, ((StringCollection)lValue).Cast<string>()) : Convert.ToString(lValue, System.Globalization.CultureInfo.InvariantCulture));
+            return 0;
+        }
+
         private static int Usage()
         {
-            Console.Error.WriteLine("usage: JamHost spam test MAILFILE | spam learn MAILFILE spam|ham [forget] | spam shutdown");
+            Console.Error.WriteLine("usage: JamHost spam test MAILFILE | spam learn MAILFILE spam|ham [forget] | spam settings get NAME | spam settings set NAME VALUE... | spam locales \"ja ru\" | spam shutdown");
             return 2;
         }
     }

@@ -291,9 +291,9 @@ namespace Jam.SpamUtils
                             else if (sp.PropertyType == typeof (StringCollection))
                             {
                                 spv.PropertyValue = new StringCollectionEx();
-                                // Items are sorted after the split, so list order in the file is
-                                // not preserved.
-                                var arr = value.Split(SplitSeparator, StringSplitOptions.None);
+                                // ReadConfig already turned the markers into line breaks. Items are
+                                // sorted after the split, so list order in the file is not preserved.
+                                var arr = value.Split(new[] {Environment.NewLine}, StringSplitOptions.None);
                                 Array.Sort(arr);
                                 ((StringCollection)spv.PropertyValue).AddRange(arr);
                             }
@@ -302,7 +302,7 @@ namespace Jam.SpamUtils
                                 // '.' is the decimal separator regardless of the current culture,
                                 // which matches what SetPropertyValues writes.
                                 var nfi = new NumberFormatInfo {NumberDecimalSeparator = ".", NumberGroupSeparator = ","};
-                                spv.PropertyValue = decimal.Parse(value, nfi);
+                                spv.PropertyValue = Convert.ChangeType(decimal.Parse(value, nfi), sp.PropertyType, nfi);
                             }
                             else
                             {
@@ -411,7 +411,7 @@ namespace Jam.SpamUtils
                         var b = new StringBuilder();
                         foreach (string text in (StringCollection)spv.PropertyValue)
                         {
-                            b.Append(((StringCollection)spv.PropertyValue).IndexOf(text) == ((StringCollection)spv.PropertyValue).Count ? text : text + SplitSeparator[0]);
+                            b.Append(((StringCollection)spv.PropertyValue).IndexOf(text) == ((StringCollection)spv.PropertyValue).Count - 1 ? text : text + SplitSeparator[0]);
                         }
                         value = b.ToString();
                     }
@@ -686,9 +686,9 @@ namespace Jam.SpamUtils
         private static string SetSAConfigVersion(string pConfigFileContent, int pVersion)
         {
             var builder = new StringBuilder(pConfigFileContent);
-            // Removes the first line together with a two-character line break, then puts the
-            // version line in its place.
-            var builder2 = builder.Remove(0, pConfigFileContent.IndexOf(Environment.NewLine, StringComparison.Ordinal) + 2);
+            // Removes the first line together with its line break, then puts the version line in
+            // its place.
+            var builder2 = builder.Remove(0, pConfigFileContent.IndexOf(Environment.NewLine, StringComparison.Ordinal) + Environment.NewLine.Length);
             return builder2.Insert(0, "#$ JAMConfigVersion " + pVersion.ToString(CultureInfo.CurrentCulture) + Environment.NewLine).ToString();
         }
 
@@ -841,8 +841,9 @@ namespace Jam.SpamUtils
             AppendConfigDescription(pValueName, ref pConfigcontent);
 
             var sbConfigContent = new StringBuilder(pConfigcontent);
-            // The split is on '\n' only. Trim then drops the '\r' left over from CRLF line breaks.
-            var arrValues = pValues.Split(new[] {'\n'});
+            // The split is on '\n' and on the marker that joins list items. Trim then drops the '\r'
+            // left over from CRLF line breaks.
+            var arrValues = pValues.Split(new[] {"\n", cSplitSeparator[0]}, StringSplitOptions.None);
             foreach (var ln in arrValues)
             {
                 sbConfigContent.AppendLine(pValueName + " " + ln.Trim());
