@@ -3,13 +3,18 @@
 #  - ProgramData (the CommonApplicationData folder of the code) holds Contoso/SpamdService with the
 #    spamd service's SpamD.config and Service.config, and the spamd home they name;
 #  - JAM_SERVICE_TABLE names the service manager stand-in's table (stubs/ServiceProcess);
-#  - spamd listens on 127.0.0.1:783 with --allow-tell and a throwaway home.
+#  - spamd listens on 127.0.0.1:783 with --allow-tell and a throwaway home;
+#  - ProgramFiles holds the ClamAV folder (CYSAREN Software/ClamAV) with clamd.conf, freshclam.conf
+#    and the freshclam stand-in; clamd listens on 127.0.0.1:3310 with a database folder
+#    (ProgramData/ClamAV) holding one test signature, that of the EICAR test file; the stand-in
+#    updates it from the local "mirror" folder.
 jam_root=$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)
 jam_work=$(mkdir -p "$1" && cd "$1" && pwd)
 chmod a+rx "$jam_work"
 export MONO_IOMAP=all
 export ProgramData="$jam_work/ProgramData"
 export JAM_SERVICE_TABLE="$jam_work/services.tsv"
+export ProgramFiles="$jam_work/ProgramFiles"
 spamd_home="$jam_work/spamd"
 mkdir -p "$ProgramData/Contoso/SpamdService" "$spamd_home/home" "$spamd_home/prefs" "$spamd_home/rules" "$spamd_home/SpamAssassin"
 for f in SpamD.config Service.config; do
@@ -25,6 +30,19 @@ chown -R nobody "$spamd_home/home" "$spamd_home/bayes" 2>/dev/null
 spamd_cmd="spamd -d -L -x --listen=127.0.0.1:783 --allow-tell -u nobody --siteconfigpath=$spamd_home/rules --helper-home-dir=$spamd_home/home --pidfile=$spamd_home/spamd.pid -s $spamd_home/spamd.log"
 printf 'SpamdServiceControl\t783\t%s\t%s\n' "$spamd_home/spamd.pid" "$spamd_cmd" > "$JAM_SERVICE_TABLE"
 
+clamav_bin="$ProgramFiles/CYSAREN Software/ClamAV"
+clamav_db="$ProgramData/ClamAV"
+mkdir -p "$clamav_bin" "$clamav_db" "$jam_work/mirror"
+echo "44d88612fea8a8f36de82e1278abb02f:68:Eicar-Test-Signature" > "$jam_work/mirror/eicar.hdb"
+cp "$jam_work/mirror/eicar.hdb" "$clamav_db/"
+cp "$jam_root/stubs/freshclam/bin/Release/net48/freshclam.exe" "$clamav_bin/"
+printf 'TCPSocket 3310\nTCPAddr 127.0.0.1\nPidFile %s\nDatabaseDirectory %s\nLogFile %s\n' \
+  "$jam_work/clamd.pid" "$clamav_db" "$clamav_bin/clamd.log" > "$clamav_bin/clamd.conf"
+printf 'DatabaseDirectory %s\nUpdateLogFile %s\nDatabaseCustomURL file://%s\n' \
+  "$clamav_db" "$clamav_db/Update.log" "$jam_work/mirror/eicar.hdb" > "$clamav_bin/freshclam.conf"
+clamd_cmd="clamd -c '$clamav_bin/clamd.conf'"
+printf 'ClamD\t3310\t%s\t%s\n' "$jam_work/clamd.pid" "$clamd_cmd" >> "$JAM_SERVICE_TABLE"
+
 # Waits until a port on 127.0.0.1 accepts a connection (at most $2 seconds).
 wait_port() {
   for _ in $(seq $(($2 * 4))); do
@@ -37,7 +55,8 @@ wait_port() {
 
 stop_servers() {
   [ -f "$spamd_home/spamd.pid" ] && kill "$(cat "$spamd_home/spamd.pid")" 2>/dev/null
+  [ -f "$jam_work/clamd.pid" ] && kill "$(cat "$jam_work/clamd.pid")" 2>/dev/null
   return 0
 }
 
-$spamd_cmd && wait_port 783 60
+$spamd_cmd && sh -c "$clamd_cmd" && wait_port 3310 60 && wait_port 783 60

@@ -5,7 +5,7 @@
 set -u
 cd "$(dirname "$0")"
 need=""
-for p in mono-devel xvfb xauth spamd spamassassin; do
+for p in mono-devel xvfb xauth spamd spamassassin clamav-daemon; do
   dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"
 done
 if [ -n "$need" ]; then

@@ -5,6 +5,9 @@ using System;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
+using Jam.ClamAV;
+using Jam.ClamAV.Results;
+using Jam.ClamAV.Settings;
 using Jam.WcfSpamd;
 using SpamUtils;
 
@@ -17,6 +20,8 @@ namespace Jam.Examples
         {
             if (pArgs.Length < 2)
                 return Usage();
+            if (pArgs[0] == "clamav")
+                return ClamAV(pArgs);
             switch (pArgs[0] + " " + pArgs[1])
             {
                 case "spam test":
@@ -48,6 +53,64 @@ namespace Jam.Examples
             return Usage();
         }
 
+        /// <summary>The COM host's calls of the ClamAV client and of JAMClamAVHelper.</summary>
+        private static int ClamAV(string[] pArgs)
+        {
+            var lClient = new ClamAVClient(ClamAVDSettings.cClamAVHostAddress, ClamAVDSettings.cClamAVHostPort);
+            var lHelper = new JAMClamAVHelper();
+            switch (pArgs[1])
+            {
+                case "ping":
+                    return Print(lClient.Ping());
+                case "version":
+                    Console.WriteLine(lHelper.GetClamAVVersion());
+                    return 0;
+                case "stats":
+                    return Print(lClient.Stats());
+                case "scan":
+                case "instream":
+                    if (pArgs.Length < 3)
+                        return Usage();
+                    IAntiVirusScanResult lResult;
+                    if (pArgs[1] == "scan")
+                        lResult = lHelper.ScanFile(Path.GetFullPath(pArgs[2]));
+                    else
+                        using (var lStream = File.OpenRead(pArgs[2]))
+                            lResult = lHelper.ScanFileStream(lStream);
+                    Console.WriteLine(lResult.HasError ? "Error: " + lResult.ErrorMsg : lResult.Infected ? "Infected: " + lResult.VirusDefinition : "Clean");
+                    return 0;
+                case "start":
+                    Console.WriteLine(Done(lHelper.StartService()));
+                    return 0;
+                case "stop":
+                    Console.WriteLine(Done(lHelper.StopService()));
+                    return 0;
+                case "status":
+                    Console.WriteLine(lHelper.IsServiceRunning() ? "Running" : "Not running");
+                    return 0;
+                case "update":
+                    var lUpdate = lHelper.UpdateClamAVDatabase();
+                    Console.WriteLine(lUpdate.HasError ? "Error: " + lUpdate.ErrorMsg : "New signatures: " + lUpdate.NewSignatureCount);
+                    Console.WriteLine("Signatures: " + lHelper.GetSignatureCount() + ", last update: " + lHelper.GetLastDailyUpdate());
+                    return 0;
+                case "update-dialog":
+                    Console.WriteLine(lHelper.UpdateClamAVQuestionDialog() ? "Updated." : "Not updated.");
+                    return 0;
+            }
+            return Usage();
+        }
+
+        private static string Done(string pError)
+        {
+            return string.IsNullOrEmpty(pError) ? "Done." : "Error: " + pError;
+        }
+
+        private static int Print(ClamAVCommandResult pResult)
+        {
+            Console.WriteLine(pResult.IsInvalid ? "Error: " + (pResult.ErrorMessage ?? pResult.RawCommandResponse) : pResult.RawCommandResponse);
+            return 0;
+        }
+
         /// <summary>get NAME | set NAME VALUE...: a list takes one item an argument, the word list one word a line.</summary>
         private static int Settings(string[] pArgs)
         {
@@ -77,7 +140,8 @@ namespace Jam.Examples
 
         private static int Usage()
         {
-            Console.Error.WriteLine("usage: JamHost spam test MAILFILE | spam learn MAILFILE spam|ham [forget] | spam settings get NAME | spam settings set NAME VALUE... | spam locales \"ja ru\" | spam shutdown");
+            Console.Error.WriteLine("usage: JamHost clamav ping|version|stats|scan FILE|instream FILE|start|stop|status|update|update-dialog");
+            Console.Error.WriteLine("       JamHost spam test MAILFILE | spam learn MAILFILE spam|ham [forget] | spam settings get NAME | spam settings set NAME VALUE... | spam locales \"ja ru\" | spam shutdown");
             return 2;
         }
     }

@@ -174,8 +174,16 @@ namespace System.ServiceProcess
         private static int ProcessId(string[] pEntry)
         {
             int lId;
-            if (!File.Exists(pEntry[2]) || !int.TryParse(File.ReadAllText(pEntry[2]).Trim(), out lId))
+            try
+            {
+                if (!File.Exists(pEntry[2]) || !int.TryParse(File.ReadAllText(pEntry[2]).Trim(), out lId))
+                    return 0;
+            }
+            catch (IOException)
+            {
+                // The service removed its pid file while stopping.
                 return 0;
+            }
             return Directory.Exists("/proc/" + lId) ? lId : 0;
         }
 

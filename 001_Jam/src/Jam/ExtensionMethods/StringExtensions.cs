@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -12,11 +13,29 @@ namespace Jam.ExtensionMethods
         #region Methods
 
         /// <summary>
+        /// Whether the string holds the value, compared as pComparison says.
+        /// </summary>
+        public static bool Contains(this string pText, string pValue, StringComparison pComparison)
+        {
+            return pText.IndexOf(pValue, pComparison) >= 0;
+        }
+
+        /// <summary>
         /// Formats the string with the current culture, as string.Format does.
         /// </summary>
         public static string FormatString(this string pFormat, params object[] pArgs)
         {
             return string.Format(CultureInfo.CurrentCulture, pFormat, pArgs);
+        }
+
+        public static bool IsNotNullOrEmpty(this string pText)
+        {
+            return !string.IsNullOrEmpty(pText);
+        }
+
+        public static bool IsNullOrEmpty(this string pText)
+        {
+            return string.IsNullOrEmpty(pText);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace Jam.IO
 {
@@ -29,6 +30,22 @@ namespace Jam.IO
             if (!string.IsNullOrEmpty(lPath))
                 return lPath;
             return Environment.GetFolderPath(pFolder == SpecialFolder.ProgramFiles ? Environment.SpecialFolder.ProgramFiles : Environment.SpecialFolder.CommonApplicationData);
+        }
+
+        /// <summary>
+        /// The folder of the product under the special folder; the machine-wide folders are found
+        /// as GetFolderPath finds them.
+        /// </summary>
+        public static string GetProductPath(Environment.SpecialFolder pFolder, string pProductName)
+        {
+            string lFolder;
+            if (pFolder == Environment.SpecialFolder.CommonApplicationData)
+                lFolder = GetFolderPath(SpecialFolder.CommonApplicationData);
+            else if (pFolder == Environment.SpecialFolder.ProgramFiles)
+                lFolder = GetFolderPath(SpecialFolder.ProgramFiles);
+            else
+                lFolder = Environment.GetFolderPath(pFolder);
+            return Path.Combine(lFolder, pProductName);
         }
 
         #endregion

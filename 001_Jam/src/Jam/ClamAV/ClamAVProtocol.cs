@@ -4,14 +4,14 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceProcess;
-using Cysaren.ExtensionMethods;
-using Cysaren.IO;
-using Cysaren.ServiceProcess;
-using Cysaren.ClamAV.Properties;
-using Cysaren.ClamAV.Results;
-using Cysaren.ClamAV.Settings;
+using Jam.ExtensionMethods;
+using Jam.IO;
+using Jam.ServiceProcess;
+using Jam.ClamAV.Properties;
+using Jam.ClamAV.Results;
+using Jam.ClamAV.Settings;
 
-namespace Cysaren.ClamAV
+namespace Jam.ClamAV
 {
     /// <summary>
     /// Allows to send commands to a ClamAV-Daemon

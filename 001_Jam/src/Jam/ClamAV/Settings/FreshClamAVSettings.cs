@@ -1,8 +1,8 @@
 using System.IO;
 
-using Cysaren.IO;
+using Jam.IO;
 
-namespace Cysaren.ClamAV.Settings
+namespace Jam.ClamAV.Settings
 {
     public static class FreshClamAVSettings
     {

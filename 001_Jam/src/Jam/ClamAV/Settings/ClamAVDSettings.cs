@@ -1,10 +1,10 @@
 using System;
 using System.IO;
 
-using Cysaren.ExtensionMethods;
-using Cysaren.IO;
+using Jam.ExtensionMethods;
+using Jam.IO;
 
-namespace Cysaren.ClamAV.Settings
+namespace Jam.ClamAV.Settings
 {
     /// <summary>
     /// Fixed names, paths and limits shared by the protocol client and the config updaters.
