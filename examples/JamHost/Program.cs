@@ -22,6 +22,8 @@ namespace Jam.Examples
                 return Usage();
             if (pArgs[0] == "clamav")
                 return ClamAV(pArgs);
+            if (pArgs[0] == "antivirus")
+                return AntiVirus(pArgs);
             switch (pArgs[0] + " " + pArgs[1])
             {
                 case "spam test":
@@ -100,6 +102,21 @@ namespace Jam.Examples
             return Usage();
         }
 
+        /// <summary>The antivirus test and a scan as the host runs them (Antivirus).</summary>
+        private static int AntiVirus(string[] pArgs)
+        {
+            IAntiVirusScanResult lResult;
+            if (pArgs[1] == "test")
+                lResult = Antivirus.TestVirusScanner(true);
+            else if (pArgs[1] == "scan" && pArgs.Length > 2)
+                using (var lStream = File.OpenRead(pArgs[2]))
+                    lResult = Antivirus.HasVirus(lStream, !(pArgs.Length > 3 && pArgs[3] == "noclamav"));
+            else
+                return Usage();
+            Console.WriteLine(lResult.HasError ? "Error: " + lResult.ErrorMsg : lResult.Infected ? "Infected: " + lResult.VirusDefinition : "Clean");
+            return 0;
+        }
+
         private static string Done(string pError)
         {
             return string.IsNullOrEmpty(pError) ? "Done." : "Error: " + pError;
@@ -141,6 +158,7 @@ namespace Jam.Examples
         private static int Usage()
         {
             Console.Error.WriteLine("usage: JamHost clamav ping|version|stats|scan FILE|instream FILE|start|stop|status|update|update-dialog");
+            Console.Error.WriteLine("       JamHost antivirus test | antivirus scan FILE [noclamav]");
             Console.Error.WriteLine("       JamHost spam test MAILFILE | spam learn MAILFILE spam|ham [forget] | spam settings get NAME | spam settings set NAME VALUE... | spam locales \"ja ru\" | spam shutdown");
             return 2;
         }
