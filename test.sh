@@ -11,7 +11,7 @@ done
 if [ -n "$need" ]; then
   apt-get update -q && DEBIAN_FRONTEND=noninteractive apt-get install -y -q $need || exit 1
 fi
-dotnet build Jam.sln -c Release -nologo || exit 1
+dotnet build Jam.sln -c Release -nologo -v q || exit 1
 
 work=$(mktemp -d /tmp/jam-test.XXXXXX)
 source ./servers.sh "$work" || { stop_servers; exit 1; }

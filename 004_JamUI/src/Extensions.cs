@@ -7,7 +7,6 @@ using System.IO.Packaging;
 using System.Windows.Markup;
 using System.Windows.Controls.Primitives;
 using System.Globalization;
-using Jam.UI.ErrorReporting.ViewModels;
 
 namespace Jam.UI
 {

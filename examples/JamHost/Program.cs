@@ -24,6 +24,8 @@ namespace Jam.Examples
                 return ClamAV(pArgs);
             if (pArgs[0] == "antivirus")
                 return AntiVirus(pArgs);
+            if (pArgs[0] == "ui" && pArgs[1] == "window")
+                return Window(pArgs);
             switch (pArgs[0] + " " + pArgs[1])
             {
                 case "spam test":
@@ -117,6 +119,26 @@ namespace Jam.Examples
             return 0;
         }
 
+        /// <summary>
+        /// A form placed where the user settings say (WinFormsWindowPreferences); given bounds
+        /// are applied and saved for the next run.
+        /// </summary>
+        private static int Window(string[] pArgs)
+        {
+            using (var lForm = new System.Windows.Forms.Form { StartPosition = System.Windows.Forms.FormStartPosition.Manual })
+            {
+                Jam.UI.Preferences.WinFormsWindowPreferences.LoadWindowLocation(lForm, "JamHost");
+                Console.WriteLine("Restored: " + lForm.Bounds);
+                if (pArgs.Length >= 6)
+                {
+                    lForm.SetBounds(int.Parse(pArgs[2]), int.Parse(pArgs[3]), int.Parse(pArgs[4]), int.Parse(pArgs[5]));
+                    Jam.UI.Preferences.WinFormsWindowPreferences.SaveWindowLocation(lForm, "JamHost");
+                    Console.WriteLine("Saved: " + lForm.Bounds);
+                }
+            }
+            return 0;
+        }
+
         private static string Done(string pError)
         {
             return string.IsNullOrEmpty(pError) ? "Done." : "Error: " + pError;
@@ -158,6 +180,7 @@ namespace Jam.Examples
         private static int Usage()
         {
             Console.Error.WriteLine("usage: JamHost clamav ping|version|stats|scan FILE|instream FILE|start|stop|status|update|update-dialog");
+            Console.Error.WriteLine("       JamHost ui window [LEFT TOP WIDTH HEIGHT]");
             Console.Error.WriteLine("       JamHost antivirus test | antivirus scan FILE [noclamav]");
             Console.Error.WriteLine("       JamHost spam test MAILFILE | spam learn MAILFILE spam|ham [forget] | spam settings get NAME | spam settings set NAME VALUE... | spam locales \"ja ru\" | spam shutdown");
             return 2;

@@ -21,10 +21,9 @@ namespace Jam.UI.Controls
         public static readonly DependencyProperty cButtonCommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(ImageButtonControl),
             new PropertyMetadata(null));
         /// <summary>
-        /// The XAML binds to the registered name "ButtonText", while the CLR wrapper is called
-        /// Text.
+        /// Registered under the name of its CLR wrapper, Text, which the XAML binds to.
         /// </summary>
-        public static readonly DependencyProperty cButtonTextProperty = DependencyProperty.Register("ButtonText", typeof(string), typeof(ImageButtonControl),
+        public static readonly DependencyProperty cButtonTextProperty = DependencyProperty.Register("Text", typeof(string), typeof(ImageButtonControl),
             new PropertyMetadata(string.Empty));
         /// <summary>
         /// Sets the direction of the inner StackPanel: image beside the text by default, or above
@@ -68,8 +67,7 @@ namespace Jam.UI.Controls
         }
 
         /// <summary>
-        /// Reads and writes the "ButtonText" dependency property, so a XAML binding has to use
-        /// ButtonText and not Text.
+        /// Reads and writes the "Text" dependency property.
         /// </summary>
         public string Text
         {

@@ -17,6 +17,7 @@ namespace Jam.UI.Logging
   using Diagnostics.Logging;
   using Diagnostics.Logging.WindowsEventLog;
   using Diagnostics.SimpleWindowsEventLog;
+  using ExtensionMethods;
   using Forms;
   using IO;
   using Observables;
@@ -24,6 +25,7 @@ namespace Jam.UI.Logging
   using Preferences;
   using Properties;
   using Reflection;
+  using Windows.Input;
 
   public abstract partial class EventLogViewModelBase<T, TData> : ObservableObject, IDisposable where T : EventLogEntryBase<TData>, new() where TData : class, ILogObjectAdapterWindowsEventLog
   {
@@ -117,7 +119,7 @@ namespace Jam.UI.Logging
         if (this.m_ClearEventLogCommand == null)
         {
           this.m_ClearEventLogCommand = new DelegateCommand(
-                  delegate
+                  delegate ()
                   {
                     MessageBoxResult choice = MessageBox.Show(Resources.EventLogViewModel_ClearEventLogCommand_Are_you_sure_that_you_want_to_clear_the_complete_event_log_, Resources.EventLogViewModel_ClearEventLogCommand_Clear_the_event_log_, MessageBoxButton.OKCancel, MessageBoxImage.Question, MessageBoxResult.Cancel);
                     if (choice == MessageBoxResult.OK)
@@ -159,7 +161,7 @@ namespace Jam.UI.Logging
         if (this.m_CopySelectedEntriesCommand == null)
         {
           this.m_CopySelectedEntriesCommand = new DelegateCommand(
-            delegate
+            delegate ()
             {
               this.CopyEntriesToClipboard(this.SelectedEntries);
             });
@@ -186,7 +188,7 @@ namespace Jam.UI.Logging
         if (this.m_ExportEventLogCommand == null)
         {
           this.m_ExportEventLogCommand = new DelegateCommand(
-            delegate
+            delegate ()
             {
               Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog
               {
@@ -271,7 +273,7 @@ namespace Jam.UI.Logging
         if (this.m_ImportEventLogCommand == null)
         {
           this.m_ImportEventLogCommand = new DelegateCommand(
-            delegate
+            delegate ()
             {
               using (System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog())
               {
@@ -451,7 +453,7 @@ namespace Jam.UI.Logging
         if (this.m_OpenEventViewerCommand == null)
         {
           this.m_OpenEventViewerCommand = new DelegateCommand(
-            delegate
+            delegate ()
             {
               Files.Exec(@"eventvwr.exe");
               return;
@@ -473,7 +475,7 @@ namespace Jam.UI.Logging
         if (this.m_OpenPropertiesCommand == null)
         {
           this.m_OpenPropertiesCommand = new DelegateCommand(
-            delegate
+            delegate ()
             {
               T entry = null;
               // With no selection, ShowPropertyWindow receives null, so implementations must
@@ -527,7 +529,7 @@ namespace Jam.UI.Logging
         if (this.m_ToggleWatcherCommand == null)
         {
           this.m_ToggleWatcherCommand = new DelegateCommand(
-            delegate
+            delegate ()
             {
               // Setting IsAutoUpdating also runs its setter, which refreshes and starts or stops
               // the watcher.

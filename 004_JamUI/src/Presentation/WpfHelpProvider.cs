@@ -2,9 +2,10 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Input;
-using Forms = System.Windows.Forms;
 
 namespace Jam.UI.Presentation {
+	// Inside the namespace, so the alias wins over the namespace Jam.Forms.
+	using Forms = System.Windows.Forms;
 
 	[Obsolete("Use HelpProvider instead (03.12.15)")]
 	public static class WpfHelpProvider {

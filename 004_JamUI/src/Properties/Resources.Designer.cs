@@ -328,5 +328,23 @@ namespace Jam.UI.Properties {
                 return ResourceManager.GetString("TwoLetterIsoCode", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Are you sure that you want to clear the complete event log?.
+        /// </summary>
+        public static string EventLogViewModel_ClearEventLogCommand_Are_you_sure_that_you_want_to_clear_the_complete_event_log_ {
+            get {
+                return ResourceManager.GetString("EventLogViewModel_ClearEventLogCommand_Are_you_sure_that_you_want_to_clear_the_complete_event_log_", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Clear the event log?.
+        /// </summary>
+        public static string EventLogViewModel_ClearEventLogCommand_Clear_the_event_log_ {
+            get {
+                return ResourceManager.GetString("EventLogViewModel_ClearEventLogCommand_Clear_the_event_log_", resourceCulture);
+            }
+        }
     }
 }

@@ -5,7 +5,7 @@ namespace Jam.UI.Windows
     /// <summary>
     /// Interaction logic for AboutWindow.xaml
     /// </summary>
-    public partial class AboutWindow : Window
+    public partial class AboutWindow : System.Windows.Window
     {
         public AboutWindow()
         {

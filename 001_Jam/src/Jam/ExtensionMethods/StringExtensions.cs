@@ -28,6 +28,14 @@ namespace Jam.ExtensionMethods
             return string.Format(CultureInfo.CurrentCulture, pFormat, pArgs);
         }
 
+        /// <summary>
+        /// Formats the string with the invariant culture.
+        /// </summary>
+        public static string FormatStringInv(this string pFormat, params object[] pArgs)
+        {
+            return string.Format(CultureInfo.InvariantCulture, pFormat, pArgs);
+        }
+
         public static bool IsNotNullOrEmpty(this string pText)
         {
             return !string.IsNullOrEmpty(pText);
@@ -36,6 +44,14 @@ namespace Jam.ExtensionMethods
         public static bool IsNullOrEmpty(this string pText)
         {
             return string.IsNullOrEmpty(pText);
+        }
+
+        /// <summary>
+        /// Writes the text to the file (Jam.IO.Files.SaveToTxtFile) in the system's encoding.
+        /// </summary>
+        public static bool SaveToTxtFile(this string pContent, string pFilePath, bool pOverwrite, bool pAppend)
+        {
+            return Jam.IO.Files.SaveToTxtFile(pContent, pFilePath, pOverwrite, pAppend, Encoding.Default);
         }
 
         /// <summary>

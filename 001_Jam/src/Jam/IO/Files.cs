@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Text;
 
@@ -9,6 +10,35 @@ namespace Jam.IO
     public static class Files
     {
         #region Methods
+
+        /// <summary>
+        /// Opens the target with the program the system has for it.
+        /// </summary>
+        /// <exception cref="System.ComponentModel.Win32Exception">no program opens it</exception>
+        public static void Exec(string pTarget)
+        {
+            Process.Start(new ProcessStartInfo(pTarget) { UseShellExecute = true });
+        }
+
+        /// <summary>
+        /// Runs the verb (e.g. "open") on the target through the shell.
+        /// </summary>
+        /// <param name="pVerb">the shell verb</param>
+        /// <param name="pTarget">a file, program or URL</param>
+        /// <param name="pUseShellExecute">whether the shell starts it (needed for verbs and URLs)</param>
+        /// <exception cref="System.ComponentModel.Win32Exception">no program opens it</exception>
+        public static void Exec(string pVerb, string pTarget, bool pUseShellExecute)
+        {
+            Process.Start(new ProcessStartInfo(pTarget) { Verb = pVerb, UseShellExecute = pUseShellExecute });
+        }
+
+        /// <summary>
+        /// Opens the URL in the default browser.
+        /// </summary>
+        public static void ExecUrl(string pUrl)
+        {
+            Exec("open", pUrl, true);
+        }
 
         /// <summary>
         /// Returns the text of the file, or null when the file does not exist.

@@ -33,6 +33,14 @@ namespace Jam.IO
         }
 
         /// <summary>
+        /// The folder of the executing assembly (the core, beside the program).
+        /// </summary>
+        public static string GetExecutingAssemblyPath()
+        {
+            return Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+        }
+
+        /// <summary>
         /// The folder of the product under the special folder; the machine-wide folders are found
         /// as GetFolderPath finds them.
         /// </summary>

@@ -69,12 +69,12 @@ namespace Jam.UI.Controls.AboutControl
 
         public static string Copyright
         {
-            get { return JamUtilsCoreObject.Copyright; }
+            get { return JamUtilsCore.CoreObject.Copyright; }
         }
 
         public static string HomeLinkText
         {
-            get { return JamUtilsCoreObject.Homepage; }
+            get { return JamUtilsCore.CoreObject.Homepage; }
         }
 
         public static string ProductPageLinkText
@@ -84,7 +84,7 @@ namespace Jam.UI.Controls.AboutControl
 
         public static string OrderingLinkText
         {
-            get { return JamUtilsCoreObject.Ordering; }
+            get { return JamUtilsCore.CoreObject.Ordering; }
         }
 
         public string CustomerAreaLinkText
@@ -102,7 +102,7 @@ namespace Jam.UI.Controls.AboutControl
 
         public static string SupportLinkText
         {
-            get { return JamUtilsCoreObject.SupportAddress; }
+            get { return JamUtilsCore.CoreObject.SupportAddress; }
         }
 
         public static string ContactMailText

@@ -1,8 +1,8 @@
 using System;
 using System.Windows.Input;
-using Cysaren.ExtensionMethods;
+using Jam.ExtensionMethods;
 
-namespace Cysaren.UI.Commands
+namespace Jam.UI.Commands
 {
   /// <summary>
   /// Delegate command class used by WPF applications

@@ -2,13 +2,13 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
-using Cysaren.UI.Properties;
-using Cysaren.ExtensionMethods;
-using Cysaren.IO;
-using Cysaren.Security;
-using Cysaren.Forms.CheckForUpdate;
+using Jam.UI.Properties;
+using Jam.ExtensionMethods;
+using Jam.IO;
+using Jam.Security;
+using Jam.Forms.CheckForUpdate;
 
-namespace Cysaren.UI.Commands
+namespace Jam.UI.Commands
 {
   /// <summary>
   /// Implements predefined standard commands (singelton)
@@ -75,7 +75,7 @@ namespace Cysaren.UI.Commands
       }
       catch (Win32Exception)
       {
-        MessageBox.Show(Cysaren.Properties.Resources.AboutDialog_OpenBrowserError, string.Empty);
+        MessageBox.Show(Jam.Properties.Resources.AboutDialog_OpenBrowserError, string.Empty);
         Clipboard.SetText(fUrl);
       }
     }

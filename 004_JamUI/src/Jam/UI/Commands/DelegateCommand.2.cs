@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 
-namespace Cysaren.UI.Commands
+namespace Jam.UI.Commands
 {
   /// <summary>
   /// Net 4.0 version of generic delegate command

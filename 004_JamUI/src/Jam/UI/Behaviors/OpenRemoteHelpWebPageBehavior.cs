@@ -1,10 +1,10 @@
 using System.Windows;
 using System.Windows.Input;
-using Cysaren.IO;
-using Cysaren.UI.Properties;
+using Jam.IO;
+using Jam.UI.Properties;
 using System.Windows.Interactivity;
 
-namespace Cysaren.UI.Behaviors
+namespace Jam.UI.Behaviors
 {
   /// <summary>
   /// Opens online help web page on alt+F12

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interactivity;
 
-namespace Cysaren.UI.Behaviors
+namespace Jam.UI.Behaviors
 {
   /// <summary>
   /// Behavior for MultiSelect

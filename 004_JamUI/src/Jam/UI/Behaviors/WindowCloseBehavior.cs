@@ -4,7 +4,7 @@ using System.Windows.Input;
 using System.Windows.Interactivity;
 using MessageBox = System.Windows.MessageBox;
 
-namespace Cysaren.UI.Behaviors
+namespace Jam.UI.Behaviors
 {
   /// <summary>
   /// Windows close behavior
