@@ -15,6 +15,7 @@ export MONO_IOMAP=all
 export ProgramData="$jam_work/ProgramData"
 export JAM_SERVICE_TABLE="$jam_work/services.tsv"
 export ProgramFiles="$jam_work/ProgramFiles"
+export MONO_EVENTLOG_TYPE="local:$jam_work/eventlog"
 spamd_home="$jam_work/spamd"
 mkdir -p "$ProgramData/Contoso/SpamdService" "$spamd_home/home" "$spamd_home/prefs" "$spamd_home/rules" "$spamd_home/SpamAssassin"
 for f in SpamD.config Service.config; do

@@ -4,13 +4,11 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using Jam.Data;
 using Jam.Diagnostics;
 using Jam.Forms.UserControls;
 using Jam.Interop;
 using Jam.SmartPop2Exchange.Forms;
 using Jam.SmartPop2Exchange.WPF;
-using Jam.UI.Images;
 
 // ReSharper disable InconsistentNaming
 namespace Jam.SmartPop2Exchange.Data
@@ -96,6 +94,8 @@ namespace Jam.SmartPop2Exchange.Data
 
 namespace Jam.SmartPop2Exchange.Forms
 {
+    using Jam.SmartPop2Exchange.Data;
+
     [ComVisible(false)]
     public class LogControlBase : LogControlWindowsEventLog<Sp2eLogData>
     {

@@ -2,8 +2,6 @@ using Jam.ComponentModel;
 using Jam.Diagnostics.Logging.WindowsEventLog;
 using Jam.SmartPop2Exchange.Data;
 using Jam.UI.Logging;
-using Jam.UI.Logging.Attributes;
-using Jam.UI.Logging.ComponentModel;
 using Jam.Utils;
 
 namespace Jam.SmartPop2Exchange.WPF

@@ -5,13 +5,12 @@ using Jam.Diagnostics.Logging;
 using Jam.Diagnostics.Logging.WindowsEventLog;
 using Jam.ExtensionMethods;
 using Jam.UI.Logging;
-using Jam.UI.Logging.Attributes;
-using Jam.UI.Logging.ComponentModel;
-using Properties = Jam.Properties;
-using Jam.UI.Logging.Images;
 
 namespace Jam.SmartPop2Exchange.WPF
 {
+    // Inside the namespace, so the alias wins over the namespace Jam.SmartPop2Exchange.Properties.
+    using Properties = Jam.Properties;
+
     public class Sp2eLogEntryToImageConverter : IValueConverter { 
 
 		public object Convert(object pValue, Type pTargetType, object pParameter, CultureInfo pCulture) {

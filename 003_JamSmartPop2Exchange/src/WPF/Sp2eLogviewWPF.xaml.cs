@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
-using Jam.ActiveDirectory.Data;
 using Jam.ComponentModel;
-using Jam.Diagnostics.Logging.Logs;
 using Jam.Interop.UI.Wpf;
 using Jam.SmartPop2Exchange.Data;
 using Jam.UI.Logging;
@@ -21,6 +19,8 @@ namespace Jam.SmartPop2Exchange.WPF
                 // XAML load failures are shown in a message box rather than thrown, so
                 // construction still succeeds, possibly with an empty control.
                 InitializeComponent();
+                // The view model reads the log; the grid shows its entries.
+                DataContext = new Sp2eLogviewWPFModel();
 
             }
             catch ( Exception e )

@@ -47,6 +47,14 @@ namespace Jam.ExtensionMethods
         }
 
         /// <summary>
+        /// The text on one line: each line break (CRLF, LF or CR) becomes the separator.
+        /// </summary>
+        public static string ToOneLine(this string pText, string pSeparator)
+        {
+            return pText.Replace("\r\n", pSeparator).Replace("\n", pSeparator).Replace("\r", pSeparator);
+        }
+
+        /// <summary>
         /// Writes the text to the file (Jam.IO.Files.SaveToTxtFile) in the system's encoding.
         /// </summary>
         public static bool SaveToTxtFile(this string pContent, string pFilePath, bool pOverwrite, bool pAppend)

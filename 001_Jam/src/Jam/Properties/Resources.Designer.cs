@@ -57,5 +57,27 @@ namespace Jam.Properties {
                 return ResourceManager.GetString("AboutDialog_OpenMailClientError", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   The log icons of the errors, warnings and information entries: blank 16x16
+        ///   placeholders, since the product's art is not here.
+        /// </summary>
+        public static global::System.Drawing.Bitmap Error_16x16_72 {
+            get {
+                return new global::System.Drawing.Bitmap(16, 16);
+            }
+        }
+        
+        public static global::System.Drawing.Bitmap Warning_16x16_72 {
+            get {
+                return new global::System.Drawing.Bitmap(16, 16);
+            }
+        }
+        
+        public static global::System.Drawing.Bitmap Info_16x16_72 {
+            get {
+                return new global::System.Drawing.Bitmap(16, 16);
+            }
+        }
     }
 }

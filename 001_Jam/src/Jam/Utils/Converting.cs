@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Net;
+using System.Xml.Serialization;
 
 namespace Jam.Utils
 {
@@ -22,6 +24,16 @@ namespace Jam.Utils
         #endregion
 
         #region Methods
+
+        /// <summary>
+        /// The object whose XML (XmlSerializer) the bytes hold; InvalidOperationException when
+        /// they hold none of T.
+        /// </summary>
+        public static T ByteArrayToObject<T>(byte[] pData)
+        {
+            using (var lStream = new MemoryStream(pData))
+                return (T)new XmlSerializer(typeof(T)).Deserialize(lStream);
+        }
 
         /// <summary>
         /// The text as HTML: special characters encoded, line breaks as &lt;br /&gt;.
