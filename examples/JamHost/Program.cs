@@ -24,6 +24,8 @@ namespace Jam.Examples
                 return ClamAV(pArgs);
             if (pArgs[0] == "antivirus")
                 return AntiVirus(pArgs);
+            if (pArgs[0] == "log")
+                return Log(pArgs);
             if (pArgs[0] == "ui" && pArgs[1] == "window")
                 return Window(pArgs);
             switch (pArgs[0] + " " + pArgs[1])
@@ -120,6 +122,77 @@ namespace Jam.Examples
         }
 
         /// <summary>
+        /// The product log as the host uses it: LogEntry writes and reports errors; the legacy
+        /// log view and the entry dialog show the log.
+        /// </summary>
+        private static int Log(string[] pArgs)
+        {
+            switch (pArgs[1])
+            {
+                case "write":
+                case "errors":
+                    if (pArgs.Length < 3)
+                        return Usage();
+                    try
+                    {
+                        var lLog = new Jam.SmartPop2Exchange.Data.LogEntry();
+                        if (pArgs[1] == "write")
+                            lLog.WriteSimpleEntry(pArgs[2], pArgs.Length > 3 ? (Jam.Interop.EventLogEntryTypeCOM)Enum.Parse(typeof(Jam.Interop.EventLogEntryTypeCOM), pArgs[3], true) : Jam.Interop.EventLogEntryTypeCOM.Information);
+                        else
+                            Console.Write(lLog.GetErrorsOfTheLastMinutes(int.Parse(pArgs[2])));
+                    }
+                    catch (TypeInitializationException ex)
+                    {
+                        Console.WriteLine("LogEntry cannot start here: " + ex.InnerException.Message);
+                        return 1;
+                    }
+                    return 0;
+                case "view":
+                case "item":
+                    // As Sp2eLogview does first: LogEntry names the log, and then, under Mono,
+                    // fails on the overflow policy.
+                    try
+                    {
+                        Jam.SmartPop2Exchange.Data.LogEntry.InitWindowsEventLogName();
+                    }
+                    catch (TypeInitializationException ex)
+                    {
+                        Console.WriteLine("LogEntry cannot start here: " + ex.InnerException.Message);
+                    }
+                    if (pArgs[1] == "item")
+                        return LogItem();
+                    using (var lForm = new System.Windows.Forms.Form { Text = "Log", Width = 900, Height = 500 })
+                    {
+                        var lView = new Jam.SmartPop2Exchange.Forms.Sp2eLogviewWinForms { Dock = System.Windows.Forms.DockStyle.Fill };
+                        lForm.Controls.Add(lView);
+                        lView.RefreshLog();
+                        System.Windows.Forms.Application.Run(lForm);
+                    }
+                    return 0;
+            }
+            return Usage();
+        }
+
+        /// <summary>
+        /// The entry dialog over the log's entries, newest first, stepping through them.
+        /// </summary>
+        private static int LogItem()
+        {
+            using (var lView = new Jam.SmartPop2Exchange.Forms.Sp2eLogviewWinForms())
+            {
+                lView.RefreshLog();
+                var lEntries = lView.LogList.Entries;
+                if (lEntries.Count == 0)
+                {
+                    Console.WriteLine("The log has no entries.");
+                    return 0;
+                }
+                System.Windows.Forms.Application.Run(new Jam.SmartPop2Exchange.Forms.LogItemPropsForm(pIndex => lEntries[pIndex], 0, lEntries.Count));
+            }
+            return 0;
+        }
+
+        /// <summary>
         /// A form placed where the user settings say (WinFormsWindowPreferences); given bounds
         /// are applied and saved for the next run.
         /// </summary>
@@ -180,6 +253,7 @@ namespace Jam.Examples
         private static int Usage()
         {
             Console.Error.WriteLine("usage: JamHost clamav ping|version|stats|scan FILE|instream FILE|start|stop|status|update|update-dialog");
+            Console.Error.WriteLine("       JamHost log write MESSAGE [TYPE] | log errors MINUTES | log view | log item");
             Console.Error.WriteLine("       JamHost ui window [LEFT TOP WIDTH HEIGHT]");
             Console.Error.WriteLine("       JamHost antivirus test | antivirus scan FILE [noclamav]");
             Console.Error.WriteLine("       JamHost spam test MAILFILE | spam learn MAILFILE spam|ham [forget] | spam settings get NAME | spam settings set NAME VALUE... | spam locales \"ja ru\" | spam shutdown");
