@@ -10,6 +10,8 @@ for p in mono-devel xvfb xauth spamd spamassassin clamav-daemon; do
 done
 if [ -n "$need" ]; then
   apt-get update -q && DEBIAN_FRONTEND=noninteractive apt-get install -y -q $need || exit 1
+  # servers.sh starts its own spamd and clamd on their ports: the packages' services stay off.
+  for s in spamd spamassassin clamav-daemon clamav-freshclam; do service "$s" stop >/dev/null 2>&1; done
 fi
 dotnet build Jam.sln -c Release -nologo -v q || exit 1
 

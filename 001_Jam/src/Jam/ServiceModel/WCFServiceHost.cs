@@ -69,6 +69,8 @@ namespace Jam.ServiceModel
                 var lHost = pSingletonInstance == null ? new ServiceHost(pServiceType) : new ServiceHost(pSingletonInstance);
                 lHost.AddServiceEndpoint(typeof(TContract), CreateBinding(), GetEndPointUrl(typeof(TContract)));
                 var lDebug = lHost.Description.Behaviors.Find<System.ServiceModel.Description.ServiceDebugBehavior>();
+                if (lDebug == null)
+                    lHost.Description.Behaviors.Add(lDebug = new System.ServiceModel.Description.ServiceDebugBehavior());
                 lDebug.IncludeExceptionDetailInFaults = pIncludeExceptionDetailInFaults;
                 lHost.Open();
                 m_ServiceHosts.Add(lHost);
