@@ -177,7 +177,8 @@ namespace Jam.Diagnostics
         {
             var lLog = WindowsEventLog;
             var lSource = string.IsNullOrEmpty(EventSource) ? lLog.Source : EventSource;
-            if (!EventLog.SourceExists(lSource))
+            // The log's own source exists since OpenLog; only another source may need creating.
+            if (lSource != lLog.Source && !EventLog.SourceExists(lSource))
                 EventLog.CreateEventSource(lSource, lLog.Log);
             EventLog.WriteEntry(lSource, pMessage ?? string.Empty, pType, 0, (short)pLogLevel, pData);
             if (pType == EventLogEntryType.Error && LogErrorsToWindowsAppLog)
