@@ -24,6 +24,14 @@ namespace Jam.SmartPop2Exchange.WPF
             ShowFilter = Visibility.Collapsed;
         }
 
+        /// <summary>
+        /// The log that LogEntry writes to (the name InitWindowsEventLogName set, or its alternative).
+        /// </summary>
+        protected override string GetEventLogName()
+        {
+            return IsInDesignMode ? base.GetEventLogName() : LogEntry.WindowsEventLog.Log;
+        }
+
         private LogItemPropsForm m_LogItemPropsForm;
         /// <summary>
         /// Shown modally, so this call blocks until the user closes the form.

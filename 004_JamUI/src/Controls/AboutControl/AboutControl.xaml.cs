@@ -25,6 +25,7 @@ namespace Jam.UI.Controls.AboutControl
         public AboutControl()
         {
             InitializeComponent();
+            DataContext = new AboutControlViewModel();
         }
     }
 }

@@ -3,17 +3,20 @@ using System.Collections.Generic;
 using System.Diagnostics.Eventing.Reader;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 
 namespace Jam.Diagnostics.Logging.WindowsEventLog
 {
     /// <summary>
     /// Reads a Windows event log newest first in batches, watches it for new entries and clears it.
+    /// Its events are raised on the thread that created it (through its SynchronizationContext).
     /// </summary>
     public class EventLogHandler<T, TData> : IDisposable where T : EventLogEntryBase<TData>, new() where TData : class
     {
         #region Fields
 
+        private readonly SynchronizationContext m_Context = SynchronizationContext.Current;
         private readonly List<T> m_Entries = new List<T>();
         private readonly string m_LogName;
         private readonly EventLogQuery m_Query;
@@ -121,9 +124,17 @@ namespace Jam.Diagnostics.Logging.WindowsEventLog
                 if (pEvent.EventRecord == null)
                     return;
                 var lEntry = ToEntry(pEvent.EventRecord);
-                m_Entries.Insert(0, lEntry);
-                Raise(EntriesAdded, new List<T> { lEntry });
-                Raise(EntriesCountChanged, m_Entries.Count);
+                // The watcher calls on a pool thread; the entries change on the creating thread.
+                SendOrPostCallback lAdd = pState =>
+                {
+                    m_Entries.Insert(0, lEntry);
+                    Raise(EntriesAdded, new List<T> { lEntry });
+                    Raise(EntriesCountChanged, m_Entries.Count);
+                };
+                if (m_Context == null)
+                    lAdd(null);
+                else
+                    m_Context.Post(lAdd, null);
             };
             m_Watcher.Enabled = true;
         }
