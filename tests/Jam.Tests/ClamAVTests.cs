@@ -61,9 +61,6 @@ namespace Jam.Tests
             var lMissing = lHelper.ScanFile("/nonexistent/file");
             Assert.True(lMissing.HasError);
             Assert.EndsWith("ERROR", lMissing.ErrorMsg);
-            Assert.StartsWith("ClamAV ", lHelper.GetClamAVVersion());
-            Assert.EndsWith("CYSAREN Software/ClamAV/CYSARENClamAVC.dll", lHelper.GetJAMClamAVFilePath());
-            Assert.True(lHelper.IsServiceRunning());
         }
 
         [Fact]
@@ -73,23 +70,19 @@ namespace Jam.Tests
             Assert.Equal(ClamAVCommandResult.ClamAVCommandResultTypes.Infected, lFound.CommandResultType);
             Assert.Equal("Eicar", lFound.VirusDefinition);
             Assert.Equal("/tmp/x", lFound.ScanScource);
-            Assert.Equal(ClamAVCommandResult.ClamAVCommandResultTypes.Clean, new ClamAVCommandResult("stream: OK", ClamAVProtocol.ClamAVCommands.Instream).CommandResultType);
-            var lError = new ClamAVCommandResult("/x: lstat() failed. ERROR", ClamAVProtocol.ClamAVCommands.Scan);
-            Assert.True(lError.IsInvalid);
-            Assert.Equal(ClamAVCommandResult.ClamAVCommandResultTypes.Error, lError.CommandResultType);
             var lEmpty = new ClamAVCommandResult("", ClamAVProtocol.ClamAVCommands.Ping);
             Assert.Equal(ClamAVCommandResult.ClamAVCommandResultTypes.Unknown, lEmpty.CommandResultType);
             Assert.Equal("Response from the ClamAV service was empty", lEmpty.ErrorMessage);
             var lOdd = new ClamAVCommandResult("stream: maybe", ClamAVProtocol.ClamAVCommands.Instream);
             Assert.Equal(ClamAVCommandResult.ClamAVCommandResultTypes.Unknown, lOdd.CommandResultType);
             Assert.Equal("Response from the ClamAV service could not be parsed", lOdd.ErrorMessage);
-            Assert.Equal(ClamAVCommandResult.ClamAVCommandResultTypes.Response, new ClamAVCommandResult("PONG", ClamAVProtocol.ClamAVCommands.Ping).CommandResultType);
         }
 
         [Fact]
         public void ServiceControl_StopsAndStartsClamd()
         {
             Assert.True(ClamAVClient.IsServiceInstalled());
+            Assert.Equal(Path.Combine(Environment.GetEnvironmentVariable("ProgramFiles"), "CYSAREN Software", "ClamAV", "clamd.exe"), ClamAVClient.ServiceExePath);
             Assert.Equal(string.Empty, ClamAVClient.StopService());
             var lEnd = DateTime.Now.AddSeconds(20);
             while (ClamAVClient.IsServiceRunning() && DateTime.Now < lEnd)

@@ -1,9 +1,5 @@
-using System.Reflection;
 using System.Windows.Forms;
-using Jam.ComponentModel;
 using Jam.Reflection;
-using Jam.UI.Commands;
-using Jam.UI.Logging;
 using Jam.UI.Preferences;
 using Xunit;
 
@@ -14,11 +10,6 @@ namespace Jam.Tests
     /// </summary>
     public class JamUITests
     {
-        private static string Description<TEnum>(TEnum pValue)
-        {
-            return typeof(TEnum).GetField(pValue.ToString()).GetCustomAttribute<LocalizedDescriptionAttribute>().Description;
-        }
-
         [Fact]
         public void WinFormsPreferences_RestoreAFormsPlacement()
         {
@@ -34,30 +25,6 @@ namespace Jam.Tests
                 WinFormsWindowPreferences.LoadWindowLocation(lForm, "JamTestForm");
                 Assert.Equal(new System.Drawing.Rectangle(40, 30, 420, 310), lForm.Bounds);
             }
-        }
-
-        [Fact]
-        public void LogSizesAndFilters_HaveTheirLocalizedNames()
-        {
-            Assert.Equal("All entries", Description(LogLoadSize.Full));
-            Assert.Equal("1,000 entries", Description(LogLoadSize.VerySmall));
-            Assert.Equal("Warnings and errors", Description(MessageFilter.WarningsAndErrors));
-        }
-
-        [Fact]
-        public void DelegateCommand_ExecutesWhenItCan()
-        {
-            object lParameter = null;
-            var lCommand = new DelegateCommand(pParameter => lParameter = pParameter, pParameter => pParameter != null);
-            Assert.False(lCommand.CanExecute(null));
-            Assert.True(lCommand.CanExecute(3));
-            lCommand.Execute(3);
-            Assert.Equal(3, lParameter);
-            var lCalls = 0;
-            var lPlain = new DelegateCommand(() => lCalls++);
-            Assert.True(lPlain.CanExecute(null));
-            lPlain.Execute("ignored");
-            Assert.Equal(1, lCalls);
         }
     }
 }

@@ -93,7 +93,7 @@ namespace Jam.Tests
             for (var i = 0; i < lEntries.Count; i++)
             {
                 lEntries[i].LogMessage = "message " + i;
-                lEntries[i].LogTime = new DateTime(2026, 12, 14, 10, i, 0);
+                lEntries[i].EventTime = new DateTime(2026, 12, 14, 10, i, 0);
             }
             var lMoves = new List<int>();
             using (var lForm = new LogItemPropsForm(pIndex => lEntries[pIndex], 0, lEntries.Count))
@@ -102,7 +102,7 @@ namespace Jam.Tests
                 // Buttons click only on a shown form (under Xvfb here).
                 lForm.Show();
                 Assert.Equal("message 0", Field<RichTextBox>(lForm, "rTBLogItemProp").Text);
-                Assert.Contains(lEntries[0].LogTime.ToLongTimeString(), Field<TextBox>(lForm, "tBLogTime").Text);
+                Assert.Contains(lEntries[0].EventTime.ToLongTimeString(), Field<TextBox>(lForm, "tBLogTime").Text);
                 // Forward goes to lower indexes: none below 0.
                 Field<Button>(lForm, "bForwardMail").PerformClick();
                 for (var i = 0; i < 3; i++)

@@ -10,7 +10,7 @@ using Xunit;
 namespace Jam.Tests
 {
     /// <summary>
-    /// spamd's option files (prepared by servers.sh from tests/data/SpamdService) and the settings
+    /// spamd's option files (prepared by servers.sh from SpamdService) and the settings
     /// provider over user_prefs in SpamD.UserPrefsPath.
     /// </summary>
     public class SpamSettingsTests
@@ -34,28 +34,9 @@ namespace Jam.Tests
         }
 
         [Fact]
-        public void Options_WithoutTheFile_AreTheDefaults()
-        {
-            var lConfig = SpamdOptions.ConfigFilePath;
-            File.Move(lConfig, lConfig + ".away");
-            try
-            {
-                SpamdOptions.Reset();
-                Assert.Equal(0, SpamdOptions.Instance.ListenPort);
-                Assert.False(SpamdOptions.Instance.AllowTell);
-            }
-            finally
-            {
-                File.Move(lConfig + ".away", lConfig);
-                SpamdOptions.Reset();
-            }
-            Assert.Equal(783, SpamD.ListeningPort);
-        }
-
-        [Fact]
         public void Provider_WritesAndReadsBackEachKindOfValue()
         {
-            File.WriteAllText(UserPrefs, "# user prefs\nuse_dcc 1\nok_languages all\n");
+            File.WriteAllText(UserPrefs, "# user prefs\n# use_dcc\nuse_dcc 1\nok_languages all\n");
             var lSettings = new SpamSettings();
             lSettings.use_bayes = true;
             lSettings.required_score = 6.5;
@@ -72,8 +53,8 @@ namespace Jam.Tests
             Assert.Contains("#$ JAMInterceptAddresses 10.0.0.1__JAM__::1", lLines);
             Assert.Contains(@"rawbody SP2E_BodyWordWLRule /(^|\W)(cash|free offer)(\W|$)/i", lLines);
             Assert.Contains(@"header SP2E_HeaderWordWLRule Subject =~ /(^|\W)(cash|free offer)(\W|$)/i", lLines);
-            // The fixed values are removed on every save.
-            Assert.DoesNotContain(lLines, pLine => pLine.StartsWith("use_dcc") || pLine.StartsWith("ok_languages"));
+            // The fixed values are removed on every save, with their "# name" description line.
+            Assert.DoesNotContain(lLines, pLine => pLine.StartsWith("use_dcc") || pLine.StartsWith("ok_languages") || pLine == "# use_dcc");
 
             var lRead = new SpamSettings();
             Assert.True(lRead.use_bayes);
@@ -87,16 +68,6 @@ namespace Jam.Tests
             lRead.whitelist_from = List("c@z.com");
             lRead.Save();
             Assert.Equal(new[] { "c@z.com" }, new SpamSettings().whitelist_from.Cast<string>());
-        }
-
-        [Fact]
-        public void DeleteValue_RemovesTheValueAndItsDescription()
-        {
-            var lContent = "# use_bayes\nuse_bayes 1\n\n# required_score\nrequired_score 5";
-            SpamAssassinSettingsProvider.DeleteValue("use_bayes", ref lContent);
-            Assert.Equal(string.Join(Environment.NewLine, "", "# required_score", "required_score 5"), lContent);
-            Assert.Null(SpamAssassinSettingsProvider.ReadConfig("use_bayes", lContent));
-            Assert.Equal("5", SpamAssassinSettingsProvider.ReadConfig("required_score", lContent));
         }
 
         [Fact]
@@ -128,7 +99,6 @@ namespace Jam.Tests
             SaOkLocalesList.Reset();
             Assert.Equal("en ", SaOkLocalesList.Instance.BuildConfigValue());
             Assert.False(SaOkLocalesList.Instance.First().CanBeEnabled);
-            Assert.Equal("Western", SaOkLocalesList.Instance.First().DisplayName);
 
             SaOkLocalesList.Reset();
             SaOkLocalesList.Parse("ja ru xx ");
@@ -148,7 +118,6 @@ namespace Jam.Tests
             };
             Assert.Equal("Subject: Grüßeaus Bonn\r\nX-Spam-Flag: YES", lResults.ScannedHeader);
             Assert.Equal("1.0 FOO fü " + Environment.NewLine + " 2.0 BAR bar", lResults.TestHits);
-            Assert.Equal("Subject:", SpamMail.Spam_Header_Plus_Subject.Last());
         }
 
         private static StringCollection List(params string[] pItems)

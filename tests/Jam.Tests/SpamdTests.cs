@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.ServiceProcess;
 using System.Text;
 using System.Threading;
 using Jam.WcfSpamd;
@@ -99,6 +101,31 @@ namespace Jam.Tests
         {
             var lResults = new SpamDTest(SpamDTest.cSpamDServerName, 1, 4000, "").Scan(TestData.Read("spam.eml"));
             Assert.True(lResults.Score >= 1000);
+        }
+
+        [Fact]
+        public void StartService_OnADisabledService_SetsItToManualAndStartsIt()
+        {
+            var lTable = Environment.GetEnvironmentVariable(ServiceController.cTableVariable);
+            var lOriginal = File.ReadAllLines(lTable);
+            Func<string> lSpamdLine = () => File.ReadAllLines(lTable).First(pLine => pLine.StartsWith(SpamD.cSpamDServiceName + "\t", StringComparison.Ordinal));
+            try
+            {
+                File.WriteAllLines(lTable, lOriginal.Select(pLine => pLine.StartsWith(SpamD.cSpamDServiceName + "\t", StringComparison.Ordinal) ? pLine + "\tDisabled" : pLine));
+                using (var lController = new ServiceController(SpamD.cSpamDServiceName))
+                {
+                    lController.Stop();
+                    lController.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
+                    SpamD.StartService();
+                    Assert.EndsWith("\tManual", lSpamdLine());
+                    lController.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(60));
+                }
+                Assert.True(new SpamDTest().Scan(TestData.Read("spam.eml")).Score >= 1000);
+            }
+            finally
+            {
+                File.WriteAllLines(lTable, lOriginal);
+            }
         }
 
         [Fact]

@@ -99,8 +99,8 @@ namespace Jam.SmartPop2Exchange.Forms
 
             // Shows the long date and long time joined by a space, in the current culture's
             // format.
-            tBLogTime.Text = m_MessageLog.LogTime.ToLongDateString() + " " +
-                             m_MessageLog.LogTime.ToLongTimeString();
+            tBLogTime.Text = m_MessageLog.EventTime.ToLongDateString() + " " +
+                             m_MessageLog.EventTime.ToLongTimeString();
             //icon
             pbIcon.Image = Sp2eLogImageCell.GetIconForType(m_MessageLog.LogType);
             //type

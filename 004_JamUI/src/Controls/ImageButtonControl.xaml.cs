@@ -21,9 +21,10 @@ namespace Jam.UI.Controls
         public static readonly DependencyProperty cButtonCommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(ImageButtonControl),
             new PropertyMetadata(null));
         /// <summary>
-        /// Registered under the name of its CLR wrapper, Text, which the XAML binds to.
+        /// The XAML binds to the registered name "ButtonText", while the CLR wrapper is called
+        /// Text.
         /// </summary>
-        public static readonly DependencyProperty cButtonTextProperty = DependencyProperty.Register("Text", typeof(string), typeof(ImageButtonControl),
+        public static readonly DependencyProperty cButtonTextProperty = DependencyProperty.Register("ButtonText", typeof(string), typeof(ImageButtonControl),
             new PropertyMetadata(string.Empty));
         /// <summary>
         /// Sets the direction of the inner StackPanel: image beside the text by default, or above
@@ -67,7 +68,8 @@ namespace Jam.UI.Controls
         }
 
         /// <summary>
-        /// Reads and writes the "Text" dependency property.
+        /// Reads and writes the "ButtonText" dependency property, so a XAML binding has to use
+        /// ButtonText and not Text.
         /// </summary>
         public string Text
         {
