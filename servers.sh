@@ -42,9 +42,9 @@ cp /etc/spamassassin/*.pre "$spamd_home/rules/"
 # names the Bayes database, as SpamdOptions.BayesPath reads it.
 printf 'bayes_path %s/bayes/bayes\nlock_method flock\n' "$spamd_home" > "$spamd_home/rules/local.cf"
 chown -R nobody "$spamd_home/home" "$spamd_home/bayes" 2>/dev/null
-spamd_cmd="spamd -d -L -x --listen=127.0.0.1:783 --allow-tell -u nobody --siteconfigpath=$spamd_home/rules --helper-home-dir=$spamd_home/home --pidfile=$spamd_home/spamd.pid -s $spamd_home/spamd.log"
+spamd_cmd="$(command -v spamd) -d -L -x --listen=127.0.0.1:783 --allow-tell -u nobody --siteconfigpath=$spamd_home/rules --helper-home-dir=$spamd_home/home --pidfile=$spamd_home/spamd.pid -s $spamd_home/spamd.log"
 printf 'SpamdServiceControl\t783\t%s\t%s\n' "$spamd_home/spamd.pid" "$spamd_cmd" > "$JAM_SERVICE_TABLE"
-register_service SpamdServiceControl "$(command -v spamd) ${spamd_cmd#spamd }"
+register_service SpamdServiceControl "$spamd_cmd"
 
 clamav_bin="$ProgramFiles/CYSAREN Software/ClamAV"
 clamav_db="$ProgramData/ClamAV"
@@ -60,7 +60,8 @@ printf 'DatabaseDirectory %s\nUpdateLogFile %s\nDatabaseCustomURL file://%s\n' \
   "$clamav_db" "$clamav_db/Update.log" "$jam_work/mirror/eicar.hdb" > "$clamav_bin/freshclam.conf"
 clamd_cmd="'$clamav_bin/clamd.exe' -c '$clamav_bin/clamd.conf'"
 printf 'ClamD\t3310\t%s\t%s\n' "$jam_work/clamd.pid" "$clamd_cmd" >> "$JAM_SERVICE_TABLE"
-register_service ClamD "$clamav_bin/clamd.exe -c $clamav_bin/clamd.conf"
+# Its ImagePath is the start command unquoted, which is how ServiceExePath cuts it after ".exe".
+register_service ClamD "${clamd_cmd//\'/}"
 
 # Waits until a port on 127.0.0.1 accepts a connection (at most $2 seconds).
 wait_port() {

@@ -108,16 +108,16 @@ namespace Jam.Tests
         {
             var lTable = Environment.GetEnvironmentVariable(ServiceController.cTableVariable);
             var lOriginal = File.ReadAllLines(lTable);
-            Func<string> lSpamdLine = () => File.ReadAllLines(lTable).First(pLine => pLine.StartsWith(SpamD.cSpamDServiceName + "\t", StringComparison.Ordinal));
+            Func<string, bool> lIsSpamd = pLine => pLine.StartsWith(SpamD.cSpamDServiceName + "\t", StringComparison.Ordinal);
             try
             {
-                File.WriteAllLines(lTable, lOriginal.Select(pLine => pLine.StartsWith(SpamD.cSpamDServiceName + "\t", StringComparison.Ordinal) ? pLine + "\tDisabled" : pLine));
+                File.WriteAllLines(lTable, lOriginal.Select(pLine => lIsSpamd(pLine) ? pLine + "\tDisabled" : pLine));
                 using (var lController = new ServiceController(SpamD.cSpamDServiceName))
                 {
                     lController.Stop();
                     lController.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                     SpamD.StartService();
-                    Assert.EndsWith("\tManual", lSpamdLine());
+                    Assert.EndsWith("\tManual", File.ReadAllLines(lTable).First(lIsSpamd));
                     lController.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(60));
                 }
                 Assert.True(new SpamDTest().Scan(TestData.Read("spam.eml")).Score >= 1000);
