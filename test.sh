@@ -21,7 +21,10 @@ trap stop_servers EXIT
 
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-xvfb-run -a mono "$runner" tests/Jam.Tests/bin/Release/net48/Jam.Tests.dll -noshadow -parallel none | tee "$work/tests.log"
+# -noappdomain: unloading the tests' AppDomain can deadlock with Mono's timer thread at the end.
+# -noreset: Xvfb resets when its last client leaves, and drops a client that connects meanwhile
+# (WinForms on Mono connects, leaves and connects again as it starts).
+xvfb-run -a -s "-noreset" mono "$runner" tests/Jam.Tests/bin/Release/net48/Jam.Tests.dll -noshadow -noappdomain -parallel none | tee "$work/tests.log"
 status=${PIPESTATUS[0]}
 # The plain closing line: "N passed, N failed".
 sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' "$work/tests.log" | tail -1 |

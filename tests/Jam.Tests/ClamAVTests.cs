@@ -84,9 +84,8 @@ namespace Jam.Tests
             Assert.True(ClamAVClient.IsServiceInstalled());
             Assert.Equal(Path.Combine(Environment.GetEnvironmentVariable("ProgramFiles"), "CYSAREN Software", "ClamAV", "clamd.exe"), ClamAVClient.ServiceExePath);
             Assert.Equal(string.Empty, ClamAVClient.StopService());
-            var lEnd = DateTime.Now.AddSeconds(20);
-            while (ClamAVClient.IsServiceRunning() && DateTime.Now < lEnd)
-                Thread.Sleep(200);
+            using (var lService = new ServiceController(ClamAVDSettings.cClamAVServiceName))
+                lService.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(20));
             Assert.False(ClamAVClient.IsServiceRunning());
             // Ping does not start the service; a scan does.
             Assert.Equal("Could not connect to the ClamAV service, please check taht it is running", Client.Ping().ErrorMessage);
