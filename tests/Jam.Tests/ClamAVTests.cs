@@ -43,6 +43,9 @@ namespace Jam.Tests
             Assert.Equal(cEicarName, lInfected.VirusDefinition);
             Assert.Equal(lEicar, lInfected.ScanScource);
             Assert.Equal(ClamAVCommandResult.ClamAVCommandResultTypes.Clean, lClient.Scan(WriteFile("jam-clean.txt", "hello")).CommandResultType);
+            // A path with non-ASCII characters reaches clamd as it is.
+            var lAccented = WriteFile("jam-eicär-é.txt", cEicar);
+            Assert.Equal(cEicarName, lClient.Scan(lAccented).VirusDefinition);
             using (var lStream = new MemoryStream(System.Text.Encoding.ASCII.GetBytes(cEicar)))
                 Assert.Equal(cEicarName, lClient.InStream(lStream).VirusDefinition);
             Assert.False(lClient.Reconfigure("127.0.0.1", 1));
@@ -120,6 +123,8 @@ namespace Jam.Tests
             Assert.Equal("LogFile /new\nFoo 1\n", ClamAVDSettings.UpdateConfigValueInConfigContent("LogFile", "/new", "LogFile /old\nFoo 1\n"));
             Assert.Equal("Foo 1\r\nLogFile /new\r\n", ClamAVDSettings.UpdateConfigValueInConfigContent("LogFile", "/new", "Foo 1\r\n#LogFile /var/log/clamd.log\r\n"));
             Assert.Equal("Foo 1\n" + Environment.NewLine + "LogFile /new", ClamAVDSettings.UpdateConfigValueInConfigContent("LogFile", "/new", "Foo 1\n"));
+            // Longer keys that start with the name keep their own lines.
+            Assert.Equal("LogFile /new\nLogFileMaxSize 2M\n", ClamAVDSettings.UpdateConfigValueInConfigContent("LogFile", "/new", "LogFile /old\nLogFileMaxSize 2M\n"));
 
             var lConfig = Path.Combine(ClamAVDSettings.ClamAVBinFolder, ClamAVDSettings.cClamdConfigFileName);
             var lOriginal = File.ReadAllText(lConfig);

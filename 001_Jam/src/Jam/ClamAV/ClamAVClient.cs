@@ -50,7 +50,7 @@ namespace Jam.ClamAV
                 // The service path can carry arguments after the exe, so it is cut just after the
                 // last ".exe". For example, `C:\ClamAV\clamd.exe --foo` finds ".exe" at index 15
                 // and keeps 19 characters: `C:\ClamAV\clamd.exe`.
-                var lExeIndex = getServicePath.LastIndexOf(".exe", StringComparison.Ordinal);
+                var lExeIndex = getServicePath.LastIndexOf(".exe", StringComparison.OrdinalIgnoreCase);
                 // A missing ".exe" (-1) or one at index 0 leaves no usable file name, so the
                 // result is empty.
                 if (lExeIndex <= 0) {return string.Empty;}

@@ -178,9 +178,9 @@ namespace Jam.ClamAV
                     using (NetworkStream I_ClamD_NetStream = I_ClamD_Client.GetStream())
                     {
                         // Commands are always sent with the null delimiter, which gives the 'z'
-                        // prefix and a trailing '\0', for example "zPING\0". The ASCII encoding
-                        // turns any non-ASCII character in a scan path into '?'.
-                        byte[] I_CommandValues = System.Text.Encoding.ASCII.GetBytes(CommandToString(pCommand, ClamAVCommandDelimiter.Null, pFilePath));
+                        // prefix and a trailing '\0', for example "zPING\0". A scan path is sent as
+                        // UTF-8, so non-ASCII characters reach the daemon unchanged.
+                        byte[] I_CommandValues = System.Text.Encoding.UTF8.GetBytes(CommandToString(pCommand, ClamAVCommandDelimiter.Null, pFilePath));
 
                         //send the command to the server.
                         I_ClamD_NetStream.Write(I_CommandValues, 0, I_CommandValues.Length);

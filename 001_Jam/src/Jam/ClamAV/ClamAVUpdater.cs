@@ -43,6 +43,11 @@ namespace Jam.ClamAV
         private static bool m_UpdateRunning;
 
         /// <summary>
+        /// Guards the check and the setting of m_UpdateRunning.
+        /// </summary>
+        private static readonly object m_UpdateLock = new object();
+
+        /// <summary>
         /// Determines how often ClamAV should be automatically updated in hours.
         /// </summary>
         private static int m_UpdateClamAVInterval = 24;
@@ -155,12 +160,16 @@ namespace Jam.ClamAV
         private void InnerUpdate()
         {
             IClamAVUpdateResult lDbUpdateResult = null;
+            // The check and the flag are taken under one lock, so only one of two updates started
+            // together runs; the other returns without touching the flag.
+            lock (m_UpdateLock)
+            {
+                if (m_UpdateRunning || JAMClamAVHelper.Instance.IsUpdatingDb) {return;}
+                m_UpdateRunning = true;
+            }
             try
             {
-                // The flag is set before the check below. The finally block clears it on every
-                // path, including the early return.
-                m_UpdateRunning = true;
-                if (JAMClamAVHelper.Instance.IsUpdatingDb) {return;}
+                // The finally block clears the flag on every path.
                 lDbUpdateResult = JAMClamAVHelper.Instance.UpdateClamAVDatabase();
                 m_UpdateSucceeded = !lDbUpdateResult.HasError;
                 m_ErrorMessage = lDbUpdateResult.ErrorMsg;
@@ -177,7 +186,7 @@ namespace Jam.ClamAV
             }
             finally { m_UpdateRunning = false; }
             // The callback runs on the worker thread and only after the flag is cleared. An early
-            // return at the helper check skips it. An exception still reaches it, with
+            // return at the check skips it. An exception still reaches it, with
             // UpdateSucceeded false.
             m_CallBackMethod(this);
         }

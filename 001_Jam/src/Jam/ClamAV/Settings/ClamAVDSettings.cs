@@ -160,25 +160,26 @@ namespace Jam.ClamAV.Settings
         public static string UpdateConfigValueInConfigContent(string pValueName, string pNewValue, string pConfigContent)
         {
             //check if the value already exists in the config
-            if (!pConfigContent.Contains(pValueName, StringComparison.OrdinalIgnoreCase))
+            if (!System.Text.RegularExpressions.Regex.IsMatch(pConfigContent, pValueName + "\\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
             {
                 // When the key is absent it is appended on a new line after the existing content.
-                // The presence check is a case-insensitive substring test, so any occurrence of
-                // the name, even inside a comment or a longer key, sends the method to the replace
-                // branch instead.
+                // The presence check is a case-insensitive test for the whole key, so any
+                // occurrence of it, even inside a comment, sends the method to the replace branch
+                // instead; a longer key that starts with it does not.
                 pConfigContent = (pConfigContent + Environment.NewLine + pValueName + " " + pNewValue);
             }
             else //update the existing value
             {                
-                // Matches an optional leading '#' plus the key up to the first line end, so a
-                // commented-out default is re-enabled with the new value. The captured "\r" is
-                // written back, which keeps CRLF or LF endings as they were. Every matching line
-                // is replaced, and a key on the last line with no trailing newline is not matched.
+                // Matches an optional leading '#' plus the whole key (not a longer key that
+                // starts with it) up to the line end or the end of the content, so a
+                // commented-out default is re-enabled with the new value. The captured line end
+                // is written back, which keeps CRLF or LF endings as they were. Every matching
+                // line is replaced.
                 // The key and the value are inserted unescaped, so regex metacharacters or a '$'
                 // in either change the pattern or the replacement.
                 pConfigContent = System.Text.RegularExpressions.Regex.Replace(pConfigContent,
-                                 "#?{0}.*?(\r?)\n".FormatString(pValueName),
-                                 "{0} {1}$1\n".FormatString(pValueName, pNewValue),
+                                 "#?{0}\\b.*?(\r?\n|$)".FormatString(pValueName),
+                                 "{0} {1}$1".FormatString(pValueName, pNewValue),
                                  System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             }
 
