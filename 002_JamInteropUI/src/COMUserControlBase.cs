@@ -45,6 +45,11 @@ namespace Jam.Interop.UI
         private bool m_WpfControlLoaded;
         private bool m_UseWpfComponent;
 
+        /// <summary>
+        /// Set once the WPF language metadata has been overridden in this process.
+        /// </summary>
+        private static bool m_LanguageOverridden;
+
 #endregion
 #region Properties ………………………………
 
@@ -111,15 +116,19 @@ namespace Jam.Interop.UI
         /// </summary>
         protected void COMUserControlBase_Load(object pSender, System.EventArgs pE)
         {
-            // OverrideMetadata throws if called twice for the same type, so a second control
-            // instance loading in the same process will fail at this call.
-            System.Windows.FrameworkElement.LanguageProperty.OverrideMetadata(
-                        typeof(System.Windows.FrameworkElement),
-                        new System.Windows.FrameworkPropertyMetadata(
-                            System.Windows.Markup.XmlLanguage.
-                            GetLanguage(
-                                System.Globalization.CultureInfo.
-                                  CurrentCulture.IetfLanguageTag)));
+            // OverrideMetadata throws if called twice for the same type, so only the first
+            // control instance loading in the process makes this call.
+            if (!m_LanguageOverridden)
+            {
+                m_LanguageOverridden = true;
+                System.Windows.FrameworkElement.LanguageProperty.OverrideMetadata(
+                            typeof(System.Windows.FrameworkElement),
+                            new System.Windows.FrameworkPropertyMetadata(
+                                System.Windows.Markup.XmlLanguage.
+                                GetLanguage(
+                                    System.Globalization.CultureInfo.
+                                      CurrentCulture.IetfLanguageTag)));
+            }
 
             // Move the user control to the element-host child
             m_WpfElementHost.Child = this.WpfControl;
