@@ -110,6 +110,9 @@ namespace Jam.Tests
                 Assert.Equal(new[] { 1, 2 }, lMoves);
                 Assert.Equal("message 2", Field<RichTextBox>(lForm, "rTBLogItemProp").Text);
                 Assert.Equal("third", Field<TextBox>(lForm, "tBSubject").Text);
+                // The Up key steps like the forward button and shows the entry.
+                typeof(Control).GetMethod("OnKeyUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(lForm, new object[] { new KeyEventArgs(Keys.Up) });
+                Assert.Equal("second", Field<TextBox>(lForm, "tBSubject").Text);
             }
         }
     }

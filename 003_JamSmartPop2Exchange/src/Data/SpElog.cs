@@ -80,13 +80,13 @@ namespace Jam.SmartPop2Exchange.Data
         }
         public void WriteEntry(EventLogEntryTypeCOM pType)
         {
-            // Falls back to the data's message when no event message has been set.
-            if (string.IsNullOrEmpty(EventMessage)) EventMessage = Data.LogMessage;
+            // Falls back to the data's message, if there is data, when no event message has been set.
+            if (string.IsNullOrEmpty(EventMessage) && Data != null) EventMessage = Data.LogMessage;
             WriteEntry(COMConverter.EnumConvert<EventLogEntryType>(pType));
         }
         public void WriteEntry(EventLogEntryTypeCOM pType, LogLevel pLogLevel)
         {
-            if (string.IsNullOrEmpty(EventMessage)) EventMessage = Data.LogMessage;
+            if (string.IsNullOrEmpty(EventMessage) && Data != null) EventMessage = Data.LogMessage;
             WriteEntry(COMConverter.EnumConvert<EventLogEntryType>(pType), pLogLevel);
         }
     }

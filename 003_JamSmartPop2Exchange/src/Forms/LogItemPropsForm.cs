@@ -167,16 +167,16 @@ namespace Jam.SmartPop2Exchange.Forms
 
 
         /// <summary>
-        /// The Up and Down keys only change the index and raise the event. They do not call Init.
+        /// The Up and Down keys step like the forward and backward buttons and show the new entry.
         /// </summary>
         private void LogItemPropsForm_KeyUp(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Escape)
                 Close();
             if (e.KeyCode == Keys.Up)
-                SelectNextMail();
+                ForwardMail_Click(sender, e);
             if (e.KeyCode == Keys.Down)
-                SelectPreviousMail();
+                Backward_Click(sender, e);
         }
 
         private void rTBLogItemProp_LinkClicked(object sender, LinkClickedEventArgs e)
