@@ -38,9 +38,11 @@ namespace Jam.UI.AttachedProperties
 
             if (pEvent.NewValue != null)
             {
-                RowControl.AddHandler(
-                    Control.MouseDoubleClickEvent,
-                    new RoutedEventHandler(DataGridMouseDoubleClick));
+                // A change from one command to another keeps the handler already added.
+                if (pEvent.OldValue == null)
+                    RowControl.AddHandler(
+                        Control.MouseDoubleClickEvent,
+                        new RoutedEventHandler(DataGridMouseDoubleClick));
                 return;
             }
 

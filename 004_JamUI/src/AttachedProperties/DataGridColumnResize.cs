@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -187,7 +188,7 @@ namespace Jam.UI.AttachedProperties
                 {
                     double w;
 
-                    return !double.TryParse(Width, out w) ? -1 : w;
+                    return !double.TryParse(Width, NumberStyles.Float, CultureInfo.InvariantCulture, out w) ? -1 : w;
                 }
             }
 
@@ -201,9 +202,8 @@ namespace Jam.UI.AttachedProperties
 
             /// <summary>
             /// Values other than "&lt;number&gt;*" fall back to a weight of 1, so "auto" or an
-            /// unparsable "x*" share space like "*". Width must not be null here, or EndsWith
-            /// throws; a null Width is reachable only when proportional, since null fails the
-            /// numeric parse.
+            /// unparsable "x*" share space like "*"; so does a null Width, which fails the numeric
+            /// parse and is proportional.
             /// </summary>
             public double Mulitplier
             {
@@ -215,13 +215,13 @@ namespace Jam.UI.AttachedProperties
                     if ("1*" == Width)
                         return 1;
 
-                    if (!Width.EndsWith("*", StringComparison.OrdinalIgnoreCase))
+                    if (Width == null || !Width.EndsWith("*", StringComparison.OrdinalIgnoreCase))
                         return 1;
 
                     double p;
-                    // Strips the trailing star, so "2.5*" parses 2.5; parsing uses the current
-                    // culture's number format.
-                    var result = double.TryParse(Width.Substring(0, Width.Length - 1), out p);
+                    // Strips the trailing star, so "2.5*" parses 2.5; parsing uses the invariant
+                    // number format of markup.
+                    var result = double.TryParse(Width.Substring(0, Width.Length - 1), NumberStyles.Float, CultureInfo.InvariantCulture, out p);
 
                     return result ? p : 1;
                 }

@@ -28,10 +28,10 @@ namespace Jam.UI.AttachedProperties
         private void OnPreviewKeyDown(object pSender, KeyEventArgs pKeyEventArgs)
         {
             // Key.Return and Key.Enter share a value. Handled is not set, so the element still
-            // receives the key.
+            // receives the key. A cleared command does nothing.
             if(pKeyEventArgs.Key == Key.Return)
             {
-                if (Command.CanExecute(null))
+                if (Command != null && Command.CanExecute(null))
                 {
                     Command.Execute(null);
                 }

@@ -116,12 +116,15 @@ public class HyperlinkTextBehavior : Behavior<TextBlock>
 
 						string lProtocolIdentifier = string.Empty;
 
-						// A match with @ is left unlinked; lLastIndex stays put, so its characters
-						// appear in the next plain segment.
+						// A match with @ is left unlinked; lLastIndex moves to its start, so its
+						// characters appear in the next plain segment.
 						if ( lUrlValue.Contains( "@" ) )
+							{
+							lLastIndex = lUrlMatch.Index;
 							continue;
+							}
 
-						if ( !lUrlValue.Contains( "http:" ) && !lUrlValue.Contains( "https:" ) )
+						if ( !lUrlValue.Contains( "://" ) )
 							lProtocolIdentifier = "http://";
 
 						try
@@ -142,7 +145,7 @@ public class HyperlinkTextBehavior : Behavior<TextBlock>
 							}
 						catch ( UriFormatException )
 							{
-							// do nothing
+							lLastIndex = lUrlMatch.Index;
 							}
 						}
 					}

@@ -269,20 +269,31 @@ namespace Jam.UI.Controls
                     String lDir = FileFolderPath.Substring(lIndex);
                     if (System.IO.Directory.Exists(lDirStartPath))
                     {
-                        // A path ending in a separator with no cycle in progress lists every
-                        // subfolder of that directory.
-                        if (String.IsNullOrEmpty(lDir) && m_DirCandidatesCounter == 0)
+                        // A folder that cannot be listed, or text that is no valid search
+                        // pattern, completes nothing and leaves the text as it is.
+                        try
                         {
-                            m_DirCandidatesCounter = 0;
-                            m_DirCandidates = System.IO.Directory.GetDirectories(lDirStartPath);
+                            // A path ending in a separator with no cycle in progress, or other
+                            // than the candidate last filled in, lists every subfolder of it.
+                            if (String.IsNullOrEmpty(lDir) && (m_DirCandidatesCounter == 0 ||
+                                FileFolderPath != m_DirCandidates[m_DirCandidatesCounter - 1] + System.IO.Path.DirectorySeparatorChar))
+                            {
+                                m_DirCandidatesCounter = 0;
+                                m_DirCandidates = System.IO.Directory.GetDirectories(lDirStartPath);
+                            }
+                            // A partial segment starts a fresh search for "Pro*". After a completion
+                            // the path ends with a separator, so this branch is skipped and the next
+                            // Tab moves on through the same candidate list.
+                            if (lDirStartPath != FileFolderPath)
+                            {
+                                m_DirCandidatesCounter = 0;
+                                m_DirCandidates = System.IO.Directory.GetDirectories(lDirStartPath, lDir + "*");
+                            }
                         }
-                        // A partial segment starts a fresh search for "Pro*". After a completion
-                        // the path ends with a separator, so this branch is skipped and the next
-                        // Tab moves on through the same candidate list.
-                        if (lDirStartPath != FileFolderPath)
+                        catch (Exception lException) when (lException is UnauthorizedAccessException || lException is ArgumentException || lException is System.IO.IOException)
                         {
                             m_DirCandidatesCounter = 0;
-                            m_DirCandidates = System.IO.Directory.GetDirectories(lDirStartPath, lDir + "*");
+                            m_DirCandidates = new string[0];
                         }
                         // An empty candidate list leaves the text unchanged and only resets the
                         // position.

@@ -147,6 +147,7 @@ namespace Jam.UI.Controls
                 // follows.
                 this.FilePath = lDialog.SelectedPath;
             }
+            lDialog.Dispose();
         }
 
         #region INotifyPropertyChanged Member
@@ -192,25 +193,36 @@ namespace Jam.UI.Controls
 
                 if (Directory.Exists(lPath))
                 {
-                    // The text ends in a separator: the whole list of subfolders is loaded only
-                    // when the counter is back at 0, so repeated Tabs step through the same list.
-                    if (string.IsNullOrEmpty(lDirChoice))
+                    // A folder that cannot be listed, or text that is no valid search pattern,
+                    // completes nothing and leaves the text as it is.
+                    try
                     {
-                        if (m_DirCandidatesCounter == 0)
+                        // The text ends in a separator: the whole list of subfolders is loaded
+                        // only when the counter is back at 0 or the text is no longer the
+                        // candidate last filled in, so repeated Tabs step through the same list.
+                        if (string.IsNullOrEmpty(lDirChoice))
                         {
-                            m_DirCandidatesCounter = 0;
-                            m_DirCandidates = Directory.GetDirectories(lPath);
+                            if (m_DirCandidatesCounter == 0 || this.FilePath != m_DirCandidates[m_DirCandidatesCounter - 1] + Path.DirectorySeparatorChar)
+                            {
+                                m_DirCandidatesCounter = 0;
+                                m_DirCandidates = Directory.GetDirectories(lPath);
+                            }
+                        }
+                        else
+                        {
+                            // New text after the separator starts a fresh search for folders whose
+                            // names begin with it, and the cycle restarts.
+                            if (lPath != this.FilePath)
+                            {
+                                m_DirCandidatesCounter = 0;
+                                m_DirCandidates = Directory.GetDirectories(lPath, lDirChoice + "*");
+                            }
                         }
                     }
-                    else
+                    catch (Exception lException) when (lException is UnauthorizedAccessException || lException is ArgumentException || lException is IOException)
                     {
-                        // New text after the separator starts a fresh search for folders whose
-                        // names begin with it, and the cycle restarts.
-                        if (lPath != this.FilePath)
-                        {
-                            m_DirCandidatesCounter = 0;
-                            m_DirCandidates = Directory.GetDirectories(lPath, lDirChoice + "*");
-                        }
+                        m_DirCandidatesCounter = 0;
+                        m_DirCandidates = new string[0];
                     }
 
                     // A filled-in candidate ends in a separator, so on the next Tab lDirChoice is

@@ -328,6 +328,8 @@ namespace Jam.UI.Controls
       FrameworkElement controlToOverlay = this.ControlToOverlay as FrameworkElement;
       if (controlToOverlay != null)
       {
+        // Removed first, so a control loaded again keeps one handler.
+        controlToOverlay.SizeChanged -= this.ControlOnSizeChanged;
         controlToOverlay.SizeChanged += this.ControlOnSizeChanged;
       }
     }

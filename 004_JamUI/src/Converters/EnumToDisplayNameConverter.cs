@@ -36,8 +36,8 @@ namespace Jam.UI.Converters
                 // Get DescriptionAttributes
                 attributes = (LocalizedDescriptionAttribute[])fi.GetCustomAttributes(typeof(LocalizedDescriptionAttribute), false);
 
-                // Return the first if there was a match.
-                return attributes.Length > 0 && !String.IsNullOrEmpty(attributes[0].Description) ? attributes[0].Description : string.Empty;
+                // Return the first if there was a match, else the member name.
+                return attributes.Length > 0 && !String.IsNullOrEmpty(attributes[0].Description) ? attributes[0].Description : pValue.ToString();
 
             }
 

@@ -27,11 +27,12 @@ namespace Jam.UI.Converters
             foreach (object lItem in pValues)
             {
 
-                int lValue;
+                double lValue;
 
-                // Items are parsed as integer text, so "12.5" or null items behave differently:
-                // non-integers are skipped, while a null item throws on ToString.
-                bool lMatch = int.TryParse(lItem.ToString(), out lValue);
+                // Items are parsed as number text in the current culture, as ToString writes them,
+                // so "12.5" counts; items that are no number are skipped, while a null item throws
+                // on ToString.
+                bool lMatch = double.TryParse(lItem.ToString(), out lValue);
 
                 if (!lMatch) continue;
 

@@ -15,12 +15,11 @@ namespace Jam.UI.Converters
 
         public object Convert(object pValue, Type pTargetType, object pPArameter, CultureInfo pCulture)
         {
-            // Unboxing requires an actual boxed int; a double, which the declared ValueConversion
-            // suggests, throws InvalidCastException.
-            var lValue = (int)pValue;
+            // Unboxing requires an actual boxed double, as the declared ValueConversion says.
+            var lValue = (double)pValue;
             var lResult = lValue * -1;
 
-            // Returns a boxed int, for example 120 gives -120.
+            // Returns a boxed double, for example 120 gives -120.
             return lResult;
         }
 

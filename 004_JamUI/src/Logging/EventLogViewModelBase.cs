@@ -59,6 +59,13 @@ namespace Jam.UI.Logging
     private Collection<MessageFilter> m_MessageFilters;
 
     private int m_NotYetAddedEntriesCount;
+
+    /// <summary>
+    /// Shows the entries still pending once the throttle time has passed, when no later batch
+    /// does.
+    /// </summary>
+    private readonly System.Windows.Threading.DispatcherTimer m_PendingEntriesTimer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromMilliseconds(700) };
+
     private ICommand m_OpenEventViewerCommand;
     private ICommand m_OpenPropertiesCommand;
     private ObservableCollection<T> m_SelectedEntries = new ObservableCollection<T>();
@@ -74,6 +81,7 @@ namespace Jam.UI.Logging
       // These defaults must be set before FullRefresh, because loading reads LogLoadSize.
       this.m_MessageFilter = MessageFilter.All;
       this.m_LogLoadSize = LogLoadSize.VerySmall;
+      this.m_PendingEntriesTimer.Tick += this.PendingEntriesTimerTick;
 
       // This creates the handler, which calls the virtual GetEventLogName before any derived
       // constructor body has run. Overrides must not depend on fields set there. The watcher also
@@ -122,7 +130,8 @@ namespace Jam.UI.Logging
                   delegate ()
                   {
                     MessageBoxResult choice = MessageBox.Show(Resources.EventLogViewModel_ClearEventLogCommand_Are_you_sure_that_you_want_to_clear_the_complete_event_log_, Resources.EventLogViewModel_ClearEventLogCommand_Clear_the_event_log_, MessageBoxButton.OKCancel, MessageBoxImage.Question, MessageBoxResult.Cancel);
-                    if (choice == MessageBoxResult.OK)
+                    // Without a log name there is no handler and no log to clear.
+                    if (choice == MessageBoxResult.OK && this.EventLogHandler != null)
                     {
                       // The view is reloaded right after clearing so it does not keep showing
                       // deleted entries.
@@ -176,7 +185,8 @@ namespace Jam.UI.Logging
     [Observable]
     public int EntryCount
     {
-      get { return this.EventLogHandler.Entries.Count; }
+      // Without a log name there is no handler and no entry.
+      get { return this.EventLogHandler == null ? 0 : this.EventLogHandler.Entries.Count; }
     }
 
     #region ExportEventLogCommand
@@ -190,6 +200,9 @@ namespace Jam.UI.Logging
           this.m_ExportEventLogCommand = new DelegateCommand(
             delegate ()
             {
+              // Without a log name there is no handler and nothing to export.
+              if (this.EventLogHandler == null)
+                return;
               Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog
               {
                 Filter = FileFilter.GetFilterString(FileFilters.SimpleXMLFileFilter)
@@ -308,13 +321,14 @@ namespace Jam.UI.Logging
         {
           this.m_IsAutoUpdating = value;
           // Reload first so events missed while the watcher was stopped are picked up, then resume
-          // watching.
+          // watching. Without a log name there is no handler and no watcher.
           if (this.m_IsAutoUpdating)
           {
             this.FullRefresh();
-            this.EventLogHandler.StartWatcher();
+            if (this.EventLogHandler != null)
+              this.EventLogHandler.StartWatcher();
           }
-          else
+          else if (this.EventLogHandler != null)
           {
             this.EventLogHandler.StopWatcher();
           }
@@ -608,6 +622,9 @@ namespace Jam.UI.Logging
 
     public void FullRefresh()
     {
+      // Without a log name there is no handler and nothing to load.
+      if (this.EventLogHandler == null)
+        return;
       this.EventLogHandler.ResetEventLogReader();
       this.LoadNextEntires();
     }
@@ -644,10 +661,13 @@ namespace Jam.UI.Logging
     {
       if (!this.m_disposed)
       {
-        // Only the explicit Dispose path touches the managed handler. The finalizer path skips it.
+        // Only the explicit Dispose path touches the managed handler, if one was created, and
+        // the timer. The finalizer path skips them.
         if (pDisposing)
         {
-          this.EventLogHandler.Dispose();
+          if (this.m_EventLogHandler != null)
+            this.m_EventLogHandler.Dispose();
+          this.m_PendingEntriesTimer.Stop();
         }
         this.m_disposed = true;
       }
@@ -708,7 +728,8 @@ namespace Jam.UI.Logging
         // since the last refresh or more than 10 entries are pending. For example, 3 entries
         // arriving 200 ms after a refresh wait, and a later batch pushing the pending count to 12
         // triggers the refresh. m_LastEntryAddTime starts at DateTime.MinValue, so the first
-        // throttled batch always refreshes.
+        // throttled batch always refreshes. Entries left waiting are shown by the timer once the
+        // 700 ms have passed.
         this.m_NotYetAddedEntriesCount += pE.ReferencedObject.Count;
         var now = DateTime.Now;
         var diff = now.Subtract(this.m_LastEntryAddTime);
@@ -718,6 +739,21 @@ namespace Jam.UI.Logging
           this.m_NotYetAddedEntriesCount = 0;
           this.m_LastEntryAddTime = DateTime.Now;
         }
+        else if (!this.m_PendingEntriesTimer.IsEnabled)
+        {
+          this.m_PendingEntriesTimer.Start();
+        }
+      }
+    }
+
+    private void PendingEntriesTimerTick(object pSender, EventArgs pE)
+    {
+      this.m_PendingEntriesTimer.Stop();
+      if (this.m_NotYetAddedEntriesCount > 0)
+      {
+        this.CollectionViewSourceEntries.Refresh();
+        this.m_NotYetAddedEntriesCount = 0;
+        this.m_LastEntryAddTime = DateTime.Now;
       }
     }
 
@@ -735,7 +771,8 @@ namespace Jam.UI.Logging
       // a size whose value is 5000 with 1200 entries loaded reads 3800. Choosing a smaller size
       // reads 0 and keeps the entries already loaded.
       int tmpNumberOfEntriesToLoad = Math.Max((int)this.LogLoadSize - this.EntryCount, 0);
-      this.EventLogHandler.ReadNextEventLogEntries(tmpNumberOfEntriesToLoad);
+      if (this.EventLogHandler != null)
+        this.EventLogHandler.ReadNextEventLogEntries(tmpNumberOfEntriesToLoad);
     }
 
     /// <summary>

@@ -77,6 +77,8 @@ namespace Jam.UI.Presentation {
 				SetForegroundWindow(handle);
 				Environment.Exit(0);
 			}
+			// Without a window to activate yet, the later instance exits all the same.
+			Environment.Exit(0);
 		}
 
 

@@ -355,7 +355,8 @@ namespace Jam.UI.Controls.AboutControl
             {
                 var vIcon = System.Drawing.Icon.ExtractAssociatedIcon(vAssembly.Location);
                 if (vIcon != null)
-                    return vIcon.ToBitmap();
+                    using (vIcon)
+                        return vIcon.ToBitmap();
             }
 
             return null;

@@ -51,10 +51,9 @@ namespace Jam.UI.ErrorReporting.Mock
                 lEncoder.Save(outStream);
                 // A Bitmap built on a stream needs that stream to stay open; copying it into a new
                 // Bitmap detaches the result from the stream disposed at the end of the using
-                // block.
-                lBitmap = new Bitmap(outStream);
-
-                return new Bitmap(lBitmap);
+                // block, and the intermediate Bitmap is disposed after the copy.
+                using (lBitmap = new Bitmap(outStream))
+                    return new Bitmap(lBitmap);
             }
         }
 

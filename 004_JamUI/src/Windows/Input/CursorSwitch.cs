@@ -64,8 +64,8 @@ namespace Jam.UI.Windows.Input
         protected virtual void Dispose(Boolean disposing)
         {
             // The flag limits the restore to one run, so a second Dispose does not overwrite a
-            // cursor set later.
-            if (!m_disposed) {
+            // cursor set later. The finalizer runs off the UI thread and leaves the cursor alone.
+            if (!m_disposed && disposing) {
                 Mouse.OverrideCursor = m_OldCursor;
             }
 

@@ -44,6 +44,9 @@ namespace Jam.UI.Behaviors
     {
       base.OnAttached();
       AssociatedObject.SelectionChanged += MultiSelectorSelectionChanged;
+      // A collection bound before attaching is copied and watched now.
+      if (SelectedItems != null)
+        SelectedItemsChanged(this, new DependencyPropertyChangedEventArgs(SelectedItemsProperty, null, SelectedItems));
     }
 
 
@@ -54,6 +57,9 @@ namespace Jam.UI.Behaviors
     {
       base.OnDetaching();
       AssociatedObject.SelectionChanged -= MultiSelectorSelectionChanged;
+      INotifyCollectionChanged collection = SelectedItems as INotifyCollectionChanged;
+      if (collection != null)
+        collection.CollectionChanged -= SourceCollectionChanged;
     }
 
 
@@ -68,7 +74,7 @@ namespace Jam.UI.Behaviors
         return;
 
       // Without an attached selector there is nothing to copy into, so the new collection is
-      // neither copied nor subscribed here.
+      // copied and subscribed when the behavior attaches.
       if (behavior.AssociatedObject == null)
         return;
 
@@ -84,12 +90,22 @@ namespace Jam.UI.Behaviors
       if (newValue != null)
       {
         // On rebinding, the bound collection wins: the selector's current selection is replaced by
-        // its contents.
-        behavior.AssociatedObject.SelectedItems.Clear();
+        // its contents. The selector's echo of this copy does not reach the collection.
+        try
+        {
+          behavior.m_IsUpdatingTarget = true;
+          behavior.AssociatedObject.SelectedItems.Clear();
 
-        foreach (object item in (IEnumerable) newValue)
-          behavior.AssociatedObject.SelectedItems.Add(item);
+          foreach (object item in (IEnumerable) newValue)
+            behavior.AssociatedObject.SelectedItems.Add(item);
+        }
+        finally
+        {
+          behavior.m_IsUpdatingTarget = false;
+        }
 
+        // Removed first, so the selector keeps one handler, the one OnAttached added included.
+        behavior.AssociatedObject.SelectionChanged -= behavior.MultiSelectorSelectionChanged;
         behavior.AssociatedObject.SelectionChanged += behavior.MultiSelectorSelectionChanged;
         newValue.CollectionChanged += behavior.SourceCollectionChanged;
       }

@@ -46,10 +46,11 @@ namespace Jam.UI.Behaviors
       base.OnAttached();
       Window window = AssociatedObject;
 
-      // The window closes when Escape is released, not when it is pressed.
+      // The window closes when Escape is released, not when it is pressed, if CloseWithEscape
+      // is set.
       window.KeyUp += (sender, args) =>
       { 
-        if (args.Key != Key.Escape)
+        if (args.Key != Key.Escape || !CloseWithEscape)
           return;
 
         // Handled is set before Close so no other handler acts on this key.
