@@ -79,6 +79,14 @@ namespace Jam.Tests
             Assert.Equal("#$ JAMConfigVersion 2", lLines[0].Trim('\uFEFF'));
             Assert.Equal("rawbody SP2E_BodyWordWLRule /(^|\\W)(cash)(\\W|$)/i", lLines[1]);
             Assert.Equal("use_bayes 1", lLines[2]);
+
+            // Without a version line the first line stays; an empty file gets the version line.
+            File.WriteAllText(UserPrefs, "use_bayes 1\nbody SP2E_BodyWordWLRule /(cash)/i\n");
+            SpamAssassinSettingsProvider.UpgradeSpamAssassinConfig();
+            Assert.Equal(new[] { "#$ JAMConfigVersion 2", "use_bayes 1", "rawbody SP2E_BodyWordWLRule /(cash)/i" }, File.ReadAllLines(UserPrefs).Select(pLine => pLine.Trim('\uFEFF')));
+            File.WriteAllText(UserPrefs, "");
+            SpamAssassinSettingsProvider.UpgradeSpamAssassinConfig();
+            Assert.Equal(new[] { "#$ JAMConfigVersion 2" }, File.ReadAllLines(UserPrefs).Select(pLine => pLine.Trim('\uFEFF')));
         }
 
         [Fact]
@@ -102,7 +110,7 @@ namespace Jam.Tests
 
             SaOkLocalesList.Reset();
             SaOkLocalesList.Parse("ja ru xx ");
-            Assert.Equal("en ja ru ", SaOkLocalesList.Instance.BuildConfigValue());
+            Assert.Equal("ja ru ", SaOkLocalesList.Instance.BuildConfigValue());
             Assert.True(SaOkLocalesList.Instance.All(pItem => pItem.CanBeEnabled));
             SaOkLocalesList.Reset();
             Assert.Equal("en ", SaOkLocalesList.Instance.ToString());

@@ -36,12 +36,20 @@ namespace SpamUtils
         }
 
         /// <summary>
-        /// This only ever sets Selected to true, so call Reset first to replace the selection.
-        /// Unknown codes and repeats are ignored; "ja ru " selects Japanese and Cyrillic.
+        /// A value that names a known script replaces the selection, the default one of Reset
+        /// included; one that names none leaves it as it is. Unknown codes and repeats are
+        /// ignored; "ja ru " selects Japanese and Cyrillic only.
         /// </summary>
         public static void Parse(string pConfigValueString)
         {
             string[] lLocales = pConfigValueString.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+            if (Instance.Any(item => lLocales.Contains(item.ConfigValue)))
+            {
+                foreach (SaOkLocalesData lData in Instance)
+                {
+                    lData.Selected = false;
+                }
+            }
             foreach (string lLocale in lLocales)
             {
                 foreach (SaOkLocalesData lData in Instance)

@@ -240,8 +240,8 @@ namespace Jam.SpamUtils
                     if (!content.Contains("rawbody SP2E_BodyWordWLRule"))
                     {
                         content = content.Replace("body SP2E_BodyWordWLRule", "rawbody SP2E_BodyWordWLRule");
-                        // SetSAConfigVersion replaces whatever the first line holds with the
-                        // version line.
+                        // SetSAConfigVersion replaces a version line in the first place, or
+                        // puts the version line above the content.
                         content = SetSAConfigVersion(content, 2);
                         Files.SaveToTxtFile(content, userPrefsFile, true, false, Encoding.Default);
                     }
@@ -484,8 +484,10 @@ namespace Jam.SpamUtils
         [SuppressMessage("Microsoft.Interoperability", "CA1407:AvoidStaticMembersInComVisibleTypes")]
         private static int GetSAConfigVersion(string pConfigFileContent)
         {
-            // the version is stored in the first line; no version line returns -1
-            var firstLine = pConfigFileContent.Substring(0, pConfigFileContent.IndexOf(Environment.NewLine, StringComparison.Ordinal));
+            // the version is stored in the first line, which is the whole content when it has no
+            // line break; no version line returns -1
+            var lineEnd = pConfigFileContent.IndexOf(Environment.NewLine, StringComparison.Ordinal);
+            var firstLine = lineEnd < 0 ? pConfigFileContent : pConfigFileContent.Substring(0, lineEnd);
 
             if (firstLine.Contains("JAMConfigVersion"))
             {
@@ -686,9 +688,10 @@ namespace Jam.SpamUtils
         private static string SetSAConfigVersion(string pConfigFileContent, int pVersion)
         {
             var builder = new StringBuilder(pConfigFileContent);
-            // Removes the first line together with its line break, then puts the version line in
-            // its place.
-            var builder2 = builder.Remove(0, pConfigFileContent.IndexOf(Environment.NewLine, StringComparison.Ordinal) + Environment.NewLine.Length);
+            // Removes a version line in the first place together with its line break, then puts
+            // the version line in its place; any other first line stays below the new one.
+            var lineEnd = pConfigFileContent.IndexOf(Environment.NewLine, StringComparison.Ordinal);
+            var builder2 = GetSAConfigVersion(pConfigFileContent) < 0 ? builder : builder.Remove(0, lineEnd < 0 ? pConfigFileContent.Length : lineEnd + Environment.NewLine.Length);
             return builder2.Insert(0, "#$ JAMConfigVersion " + pVersion.ToString(CultureInfo.CurrentCulture) + Environment.NewLine).ToString();
         }
 
