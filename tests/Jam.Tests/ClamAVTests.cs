@@ -41,7 +41,7 @@ namespace Jam.Tests
             var lInfected = lClient.Scan(lEicar);
             Assert.Equal(ClamAVCommandResult.ClamAVCommandResultTypes.Infected, lInfected.CommandResultType);
             Assert.Equal(cEicarName, lInfected.VirusDefinition);
-            Assert.Equal(lEicar, lInfected.ScanScource);
+            Assert.Equal(lEicar, lInfected.ScanSource);
             Assert.Equal(ClamAVCommandResult.ClamAVCommandResultTypes.Clean, lClient.Scan(WriteFile("jam-clean.txt", "hello")).CommandResultType);
             // A path with non-ASCII characters reaches clamd as it is.
             var lAccented = WriteFile("jam-eicär-é.txt", cEicar);
@@ -72,7 +72,7 @@ namespace Jam.Tests
             var lFound = new ClamAVCommandResult(@"\?/tmp/x: Eicar FOUND" + "\0", ClamAVProtocol.ClamAVCommands.Scan);
             Assert.Equal(ClamAVCommandResult.ClamAVCommandResultTypes.Infected, lFound.CommandResultType);
             Assert.Equal("Eicar", lFound.VirusDefinition);
-            Assert.Equal("/tmp/x", lFound.ScanScource);
+            Assert.Equal("/tmp/x", lFound.ScanSource);
             var lEmpty = new ClamAVCommandResult("", ClamAVProtocol.ClamAVCommands.Ping);
             Assert.Equal(ClamAVCommandResult.ClamAVCommandResultTypes.Unknown, lEmpty.CommandResultType);
             Assert.Equal("Response from the ClamAV service was empty", lEmpty.ErrorMessage);
@@ -158,7 +158,7 @@ namespace Jam.Tests
                 ClamAVUpdater lDone = null;
                 using (var lEvent = new ManualResetEvent(false))
                 {
-                    ClamAVUpdater.UpdateClamAVDateBaseAsync(pUpdater => { lDone = pUpdater; lEvent.Set(); });
+                    ClamAVUpdater.UpdateClamAVDataBaseAsync(pUpdater => { lDone = pUpdater; lEvent.Set(); });
                     Assert.True(lEvent.WaitOne(60000));
                 }
                 Assert.True(lDone.UpdateSucceeded, lDone.ErrorMessage);

@@ -75,8 +75,8 @@ namespace Jam.ClamAV
             get
             {
                 //Update performed by anti virus updater
-                var lupdateDate = JAMClamAVHelper.Instance.GetLastDailyUpdate();
-                if (lupdateDate != DateTime.MinValue) {return lupdateDate;}
+                var lUpdateDate = JAMClamAVHelper.Instance.GetLastDailyUpdate();
+                if (lUpdateDate != DateTime.MinValue) {return lUpdateDate;}
                 //last update performed by this class
                 return m_LastInternalUpdateTime;
             }
@@ -121,11 +121,11 @@ namespace Jam.ClamAV
             //no need to update if update are already running
             if (m_UpdateRunning) {return false;}
             var lDate = LastClamAVUpdateCheck;
-            bool lLastUptateExists;
+            bool lLastUpdateExists;
             // For example, with the last check at 08:00 and an interval of 24, no update is due
             // until 08:00 the next day.
-            lLastUptateExists = lDate.AddHours(UpdateClamAVInterval) > DateTime.Now;
-            if (lLastUptateExists) {return false;}
+            lLastUpdateExists = lDate.AddHours(UpdateClamAVInterval) > DateTime.Now;
+            if (lLastUpdateExists) {return false;}
             // Both the service's date and this class's own last success must be older than the
             // interval. If this class has never succeeded, its time is DateTime.MinValue and this
             // part is always true.
@@ -133,10 +133,10 @@ namespace Jam.ClamAV
         }
 
         /// <summary>
-        ///     Updates the database of known antivirus signaturesf or ClamAV
+        ///     Updates the database of known antivirus signatures for ClamAV
         /// </summary>
         /// <param name="pMethod"></param>
-        public static void UpdateClamAVDateBaseAsync(Action<ClamAVUpdater> pMethod)
+        public static void UpdateClamAVDataBaseAsync(Action<ClamAVUpdater> pMethod)
         {
             // Nothing is started while the helper reports that a database update is already in
             // progress.

@@ -38,7 +38,7 @@ namespace Jam.ClamAV.Results
 
         #region Fields
 
-        private const string cUnknowHostPathPrefix = "\\?";
+        private const string cUnknownHostPathPrefix = "\\?";
 
         private const string cScanOkResult = "OK";
         private const string cErrorResult = "ERROR";
@@ -77,7 +77,7 @@ namespace Jam.ClamAV.Results
 
         public string ErrorMessage { get; private set; }
 
-        public string ScanScource { get; private set; }
+        public string ScanSource { get; private set; }
 
         #endregion
 
@@ -113,7 +113,7 @@ namespace Jam.ClamAV.Results
 
                 if (RawCommandResponse.EndsWith(cScanVirusFoundResult, StringComparison.OrdinalIgnoreCase))
                 {
-                    ScanScource = ParseScanScource(RawCommandResponse);
+                    ScanSource = ParseScanSource(RawCommandResponse);
                     VirusDefinition = ParseVirusDefinition(RawCommandResponse);
                     return ClamAVCommandResultTypes.Infected;
                 }
@@ -131,7 +131,7 @@ namespace Jam.ClamAV.Results
         /// "stream". Trim removes any '\' or '?' characters from both ends, not only a leading
         /// prefix.
         /// </summary>
-        private static string ParseScanScource(string pRawResult)
+        private static string ParseScanSource(string pRawResult)
         {
             string result;
 
@@ -141,7 +141,7 @@ namespace Jam.ClamAV.Results
                 result = pRawResult.Substring(0, pRawResult.LastIndexOf(':'));
             //Sometimes ClamAV sends litte odd fiels paths, the "?\"-prefix needs to be removed
             if (result.IsNotNullOrEmpty())
-                result = result.Trim(cUnknowHostPathPrefix.ToCharArray());
+                result = result.Trim(cUnknownHostPathPrefix.ToCharArray());
             return result;
         }
 
@@ -155,8 +155,8 @@ namespace Jam.ClamAV.Results
             {
                 // For "stream: Eicar FOUND", iPos is 7 and FOUND starts at 14, so the length is 7.
                 // That substring is " Eicar ", which trims to "Eicar".
-                var iLenght = pRawResult.LastIndexOf(cScanVirusFoundResult, StringComparison.OrdinalIgnoreCase) - iPos;
-                result = pRawResult.Substring(iPos, iLenght).Trim();
+                var iLength = pRawResult.LastIndexOf(cScanVirusFoundResult, StringComparison.OrdinalIgnoreCase) - iPos;
+                result = pRawResult.Substring(iPos, iLength).Trim();
             }
 
             return result;

@@ -9,13 +9,13 @@ namespace Jam.ClamAV.Results
     /// <summary>
     ///     Returns information in a status changed event
     /// </summary>
-    public class ClamvAvServiceStatusEventArgs : EventArgs
+    public class ClamAVServiceStatusEventArgs : EventArgs
     {
         /// <summary>
-        ///     Initializes a new instance of the ClamAvServiceStatusEventArgs class
+        ///     Initializes a new instance of the ClamAVServiceStatusEventArgs class
         /// </summary>
         /// <param name="pIsRunning">Determines whether the ClamAV service is running or not</param>
-        public ClamvAvServiceStatusEventArgs(bool pIsRunning)
+        public ClamAVServiceStatusEventArgs(bool pIsRunning)
         {
             // The value is set once at construction, so event handlers cannot change it.
             IsRunning = pIsRunning;
