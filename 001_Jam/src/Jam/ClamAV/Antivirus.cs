@@ -197,9 +197,7 @@ namespace Jam.ClamAV
 			// alone.
 			if (wResult.Infected)
 			{
-				DateTime vScanTime = DateTime.Now;
-				TimeSpan vSpan = vScanTime.Subtract(vStartTime);
-				int vDetectDuration = (int)vSpan.TotalMilliseconds;
+				int vDetectDuration = (int)DateTime.Now.Subtract(vStartTime).TotalMilliseconds;
 				if (pVirusPerformanceCounterAverage != null && pVirusPerformanceCounterAverageBase != null)
 				{
 					// The duration in ms is divided by 10 in integer arithmetic: 1234 ms adds 123.
@@ -283,22 +281,21 @@ namespace Jam.ClamAV
 					{
 						// Only single-part bodies expose GetDataStream, so multipart attachments
 						// are skipped by OfType.
-						using (var wBodyParts = testMailMessage.Attachments.Select(attach => attach.Body).OfType<MIME_b_SinglepartBase>().GetEnumerator())
-							while (wBodyParts.MoveNext())
+						foreach (var wBodyPart in testMailMessage.Attachments.Select(attach => attach.Body).OfType<MIME_b_SinglepartBase>())
+						{
+							using (var attachmentBodyPartStream = wBodyPart.GetDataStream())
 							{
-								using (var attachmentBodyPartStream = wBodyParts.Current.GetDataStream())
+								// Each decoded attachment is checked on its own, so a scanner
+								// that misses the encoded mail can still catch the raw
+								// pattern.
+								vVirusTestResult2 = HasVirus(attachmentBodyPartStream, pUseClamAv);
+								if (vVirusTestResult2.Infected)
 								{
-									// Each decoded attachment is checked on its own, so a scanner
-									// that misses the encoded mail can still catch the raw
-									// pattern.
-									vVirusTestResult2 = HasVirus(attachmentBodyPartStream, pUseClamAv);
-									if (vVirusTestResult2.Infected)
-									{
-										vResult = vVirusTestResult2;
-										return vResult;
-									}
+									vResult = vVirusTestResult2;
+									return vResult;
 								}
 							}
+						}
 					}
 				}
 				catch (Exception ex)

@@ -1,10 +1,9 @@
 #region
 
 using System;
-using System.ComponentModel.Design;
 using System.IO;
-using System.ServiceProcess;
 using Jam.ClamAV.Results;
+using Jam.ClamAV.Settings;
 using Jam.ExtensionMethods;
 using Jam.ServiceProcess;
 
@@ -44,17 +43,17 @@ namespace Jam.ClamAV
         {
             get
             {
-                if (!Service.IsServiceInstalled("ClamD")) {return string.Empty;}
-                var getServicePath = Service.GetPathOfService("ClamD");
-                if (getServicePath.IsNullOrEmpty()) {return string.Empty;}
+                if (!Service.IsServiceInstalled(ClamAVDSettings.cClamAVServiceName)) {return string.Empty;}
+                var lServicePath = Service.GetPathOfService(ClamAVDSettings.cClamAVServiceName);
+                if (lServicePath.IsNullOrEmpty()) {return string.Empty;}
                 // The service path can carry arguments after the exe, so it is cut just after the
                 // last ".exe". For example, `C:\ClamAV\clamd.exe --foo` finds ".exe" at index 15
                 // and keeps 19 characters: `C:\ClamAV\clamd.exe`.
-                var lExeIndex = getServicePath.LastIndexOf(".exe", StringComparison.OrdinalIgnoreCase);
+                var lExeIndex = lServicePath.LastIndexOf(".exe", StringComparison.OrdinalIgnoreCase);
                 // A missing ".exe" (-1) or one at index 0 leaves no usable file name, so the
                 // result is empty.
                 if (lExeIndex <= 0) {return string.Empty;}
-                var lExePath = getServicePath.Substring(0, lExeIndex + 4);
+                var lExePath = lServicePath.Substring(0, lExeIndex + 4);
                 // Only a path to a file that exists is returned; anything else gives an empty
                 // string.
                 if (File.Exists(lExePath)) {return lExePath;}

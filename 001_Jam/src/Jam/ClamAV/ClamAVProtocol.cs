@@ -230,13 +230,13 @@ namespace Jam.ClamAV
         }
 
         /// <summary>
-        /// Streams the content of pScourceStream to pClamDStream in chunks of at most cDataStreamChunkSize bytes.
+        /// Streams the content of pSourceStream to pClamDStream in chunks of at most cDataStreamChunkSize bytes.
         /// </summary>
-        /// <param name="pScourceStream">
+        /// <param name="pSourceStream">
         /// Stream to transfer to the ClamD server
         /// </param>
         /// <param name="pClamDStream">The NetworkStream to the ClamD server</param>
-        private static void TransferStream(Stream pScourceStream, Stream pClamDStream)
+        private static void TransferStream(Stream pSourceStream, Stream pClamDStream)
         {            
             // The first Read asks for a full chunk. Later reads reuse the previous byte count as
             // the request size, so a short read makes all further chunks that size or smaller.
@@ -245,7 +245,7 @@ namespace Jam.ClamAV
             byte[] I_Buffer = new byte[I_BytesRead];
             
             //read data in chunks till all data is read
-            while ((I_BytesRead = pScourceStream.Read(I_Buffer, 0, I_BytesRead)) > 0)
+            while ((I_BytesRead = pSourceStream.Read(I_Buffer, 0, I_BytesRead)) > 0)
             {   
                 //write the chunk's size
                 pClamDStream.Write(BitConverter.GetBytes(System.Net.IPAddress.HostToNetworkOrder(I_BytesRead)), 0,
@@ -278,7 +278,7 @@ namespace Jam.ClamAV
         private static string CommandToString(ClamAVCommands pCommand, ClamAVCommandDelimiter pCommandDelimiter, string pPathParameter = null)
         {
             // This starting value is overwritten by the delimiter switch for both enum values.
-            char I_ClamAVCommandPre = 'z';
+            char I_ClamAVCommandPre = cPrefixNullEnd;
             char I_ClamAVCommandPost = cNullCharacter;
             string I_ClamAVCommand = string.Empty;
 
@@ -337,16 +337,14 @@ namespace Jam.ClamAV
         /// </returns>
         public static string StartOrStopService(bool pStart)
         {
-            var I_Result = string.Empty;
-
             //create a servicecontroller to manage the ClamAV service
             try
             {
                 // ServiceController is disposed after use. A missing service or no permission
                 // shows up as InvalidOperationException and is returned as text.
-                using (var pClamAVServiceController = new ServiceController(ClamAVDSettings.cClamAVServiceName))
+                using (var I_ClamAVServiceController = new ServiceController(ClamAVDSettings.cClamAVServiceName))
                 {
-                    TimeSpan timeout = TimeSpan.FromMilliseconds(ClamAVDSettings.cServiceStartTimeoutMs);
+                    TimeSpan I_Timeout = TimeSpan.FromMilliseconds(ClamAVDSettings.cServiceStartTimeoutMs);
 
                     //check if the service should be started or stoppen
                     if (pStart)
@@ -354,25 +352,25 @@ namespace Jam.ClamAV
                         // Start is called only from Stopped; calling it in other states throws. A
                         // pending start is only awaited, and any other state returns an empty
                         // result without waiting.
-                        if (pClamAVServiceController.Status == ServiceControllerStatus.Stopped)
+                        if (I_ClamAVServiceController.Status == ServiceControllerStatus.Stopped)
                         {
-                            pClamAVServiceController.Start();
+                            I_ClamAVServiceController.Start();
                             // When the timeout expires, WaitForStatus throws
                             // System.ServiceProcess.TimeoutException, whose message becomes the
                             // returned error.
-                            pClamAVServiceController.WaitForStatus(ServiceControllerStatus.Running, timeout);                            
+                            I_ClamAVServiceController.WaitForStatus(ServiceControllerStatus.Running, I_Timeout);                            
                         }
-                        else if (pClamAVServiceController.Status == ServiceControllerStatus.StartPending)
+                        else if (I_ClamAVServiceController.Status == ServiceControllerStatus.StartPending)
                         {
-                            pClamAVServiceController.WaitForStatus(ServiceControllerStatus.Running, timeout);                            
+                            I_ClamAVServiceController.WaitForStatus(ServiceControllerStatus.Running, I_Timeout);                            
                         }   
                     }
                     else
                     {
                         // Stop is requested but not awaited, so the service may still be stopping
                         // when this method returns.
-                        if (pClamAVServiceController.Status == ServiceControllerStatus.Running)
-                            pClamAVServiceController.Stop();                    
+                        if (I_ClamAVServiceController.Status == ServiceControllerStatus.Running)
+                            I_ClamAVServiceController.Stop();                    
                     }                    
                 }
             }
@@ -387,7 +385,7 @@ namespace Jam.ClamAV
 
             // The only success value is the empty string; callers test for non-empty to detect
             // failure.
-            return I_Result;
+            return string.Empty;
         }
 
         public static bool IsServiceRunning()
