@@ -32,7 +32,7 @@ namespace Jam.WcfSpamd
             {
                 // Returns a client proxy for the service on HostInstance, not a local
                 // JamSpamdHelper.
-                return WCFClientChannelFactory.GetWFCObject<IJamSpamdHelper>(HostInstance);
+                return WCFClientChannelFactory.GetWCFObject<IJamSpamdHelper>(HostInstance);
             }
         }
         public void TestChannel() { }

@@ -10,7 +10,7 @@ namespace Jam.ServiceModel
         /// <summary>
         /// A proxy to the host's service of contract T, over the host's binding.
         /// </summary>
-        public static T GetWFCObject<T>(WCFServiceHost pHost) where T : class
+        public static T GetWCFObject<T>(WCFServiceHost pHost) where T : class
         {
             var lFactory = new ChannelFactory<T>(WCFServiceHost.CreateBinding(), new EndpointAddress(pHost.GetEndPointUrl(typeof(T))));
             return lFactory.CreateChannel();
