@@ -4,12 +4,8 @@ using System.Drawing;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Windows;
-using System.Windows.Interop;
 using System.Windows.Markup;
-using System.Windows.Media.Media3D;
-using System.Windows.Threading;
 using System.Windows.Forms;
-using System.Windows.Forms.Design;
 using System.Windows.Forms.Integration;
 
 namespace Jam.Interop.UI
@@ -184,7 +180,7 @@ namespace Jam.Interop.UI
             ]
             get
             {
-                CreateParams retval = default(CreateParams);
+                CreateParams retval;
                 // With WPF hosting the style is left unchanged; the flag added in the other branch
                 // conflicts with ElementHost rendering.
                 if (m_UseWpfComponent == true)
@@ -321,7 +317,7 @@ namespace Jam.Interop.UI
 
             public UserControl()
             {
-                FixArithemticException();
+                FixArithmeticException();
             }
 
             #region DLL Exception Handling
@@ -330,24 +326,22 @@ namespace Jam.Interop.UI
             /// Get around the error: "At present the application is not configured to handle floating point exception.
             /// You need to run _fpreset() function before you invoke a (bad) function."
             /// </summary>
-            private static void FixArithemticException()
+            private static void FixArithmeticException()
             {
                 try
                 {
-                    IntPtr hFppObj = FindMsVcrDll();
+                    IntPtr hMsVcrDll = FindMsVcrDll();
                     try
                     {
-                        IntPtr fpReset = GetProcAddress(hFppObj, "_fpreset");
+                        IntPtr fpReset = GetProcAddress(hMsVcrDll, "_fpreset");
                         (Marshal.GetDelegateForFunctionPointer(fpReset, typeof(FpReset)) as FpReset)();
                     }
                     finally
                     {
-                        // Runs at most once; it releases the reference LoadLibrary took in
-                        // FindMsVcrDll.
-                        while (hFppObj != IntPtr.Zero)
+                        // Releases the reference LoadLibrary took in FindMsVcrDll.
+                        if (hMsVcrDll != IntPtr.Zero)
                         {
-                            FreeLibrary(hFppObj);
-                            hFppObj = IntPtr.Zero;
+                            FreeLibrary(hMsVcrDll);
                         }
                     }
                 }
@@ -372,8 +366,7 @@ namespace Jam.Interop.UI
             {
                 IntPtr retval = default(IntPtr);
                 IntPtr handle;
-                string[] dllNames = m_DllNames;
-                foreach (string dllName in dllNames)
+                foreach (string dllName in m_DllNames)
                 {
                     handle = LoadLibrary(dllName);
                     if (handle != IntPtr.Zero)
