@@ -36,14 +36,14 @@ namespace Jam.SmartPop2Exchange.Data
             // The log overwrites old entries as needed instead of stopping writes when it is full.
             WindowsEventLog.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 0);
             // Raises the log size to at least 81920 KB (80 MB) but never shrinks a larger setting.
-            if (WindowsEventLog.MaximumKilobytes < (81920)) WindowsEventLog.MaximumKilobytes = 81920;
+            if (WindowsEventLog.MaximumKilobytes < 81920) WindowsEventLog.MaximumKilobytes = 81920;
         }
 
         protected override bool LogErrorsToWindowsAppLog { get { return false; } }
 
         public LogEntry(){}
-        public LogEntry(string eventSource, string eventMessage, Sp2eLogData data)
-            : base(eventSource, eventMessage, data){}
+        public LogEntry(string pEventSource, string pEventMessage, Sp2eLogData pData)
+            : base(pEventSource, pEventMessage, pData){}
 
         public void WriteSimpleEntry(string pMessage, EventLogEntryTypeCOM pType, bool pIsDebugInfo)
         {
@@ -99,16 +99,16 @@ namespace Jam.SmartPop2Exchange.Forms
     [ComVisible(false)]
     public class LogControlBase : LogControlWindowsEventLog<Sp2eLogData>
     {
-        public LogControlBase() { ; }
+        public LogControlBase() { }
     }
     [ComVisible(false)]
     public class LogControl : LogControlBase
     {
-        public LogControl() { ; }
+        public LogControl() { }
     }
     [ComVisible(false)]
     public class LogListView : LogListBaseWindowsEventLog<Sp2eLogData>
     {
-        public LogListView() { ; }
+        public LogListView() { }
     }
 }
