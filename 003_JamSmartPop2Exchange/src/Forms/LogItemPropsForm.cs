@@ -34,7 +34,7 @@ namespace Jam.SmartPop2Exchange.Forms
         private TextBox tBType;
         private Label lSubject;
         private TextBox tBSubject;
-        private Label label1;
+        private Label lRcpt;
         private TextBox tBSender;
         private Label lSender;
         private TextBox tBRcpt;
@@ -223,7 +223,7 @@ namespace Jam.SmartPop2Exchange.Forms
             tBType = new TextBox();
             lSubject = new Label();
             tBSubject = new TextBox();
-            label1 = new Label();
+            lRcpt = new Label();
             tBSender = new TextBox();
             lSender = new Label();
             tBRcpt = new TextBox();
@@ -319,10 +319,10 @@ namespace Jam.SmartPop2Exchange.Forms
             tBSubject.Name = "tBSubject";
             tBSubject.ReadOnly = true;
             // 
-            // label1
+            // lRcpt
             // 
-            resources.ApplyResources(label1, "label1");
-            label1.Name = "label1";
+            resources.ApplyResources(lRcpt, "lRcpt");
+            lRcpt.Name = "lRcpt";
             // 
             // tBSender
             // 
@@ -398,7 +398,7 @@ namespace Jam.SmartPop2Exchange.Forms
             Controls.Add(tBType);
             Controls.Add(lSubject);
             Controls.Add(tBSubject);
-            Controls.Add(label1);
+            Controls.Add(lRcpt);
             Controls.Add(tBSender);
             Controls.Add(lSender);
             Controls.Add(tBRcpt);
