@@ -65,9 +65,7 @@ namespace Jam.SmartPop2Exchange
       LogEntry.InitWindowsEventLogName();
       base.InitializeCustomComponents();
 
-      bool legacyVersion = UseWinForms;
-
-      if (legacyVersion)
+      if (UseWinForms)
       {
         m_Sp2eLogviewWinForm = new Sp2eLogviewWinForms
         {

@@ -1,7 +1,4 @@
 using Jam.ComponentModel;
-using Jam.Diagnostics.Logging.WindowsEventLog;
-using Jam.ExtensionMethods;
-using Jam.Properties;
 using Jam.SmartPop2Exchange.Data;
 
 namespace Jam.SmartPop2Exchange.Forms

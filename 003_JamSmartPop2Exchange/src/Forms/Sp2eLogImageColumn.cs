@@ -1,7 +1,5 @@
-using DevExpress.Xpf.Grid;
 using Jam.ComponentModel;
 using Jam.SmartPop2Exchange.Data;
-using Jam.SmartPop2Exchange.WPF;
 
 namespace Jam.SmartPop2Exchange.Forms
 {

@@ -53,41 +53,37 @@ namespace Jam.SmartPop2Exchange.WPF
         {
             StringBuilder allEntries = new StringBuilder();
 
-            using ( var enumerator = pEntries.GetEnumerator() )
+            foreach ( Sp2eLogEntry entry in pEntries )
             {
-                while ( enumerator.MoveNext() )
+                StringBuilder currentEntry = new StringBuilder();
+
+                // Append timestamp
+                currentEntry.Append( entry.TimeCreated + " \t" );
+
+                // Append message
+                string msg = entry.Message;
+                var data = entry.Data;
+                // When Data deserialized, its LogMessage replaces the event Message; without
+                // Data only the timestamp and message are written.
+                if ( data != null )
                 {
-                    Sp2eLogEntry entry = enumerator.Current;
-                    StringBuilder currentEntry = new StringBuilder();
-
-                    // Append timestamp
-                    currentEntry.Append( entry.TimeCreated + " \t" );
-
-                    // Append message
-                    string msg = entry.Message;
-                    var data = entry.Data;
-                    // When Data deserialized, its LogMessage replaces the event Message; without
-                    // Data only the timestamp and message are written.
-                    if ( data != null )
-                    {
-                        msg = data.LogMessage;
-                    }
-                    currentEntry.Append( msg + " \t" );
-
-                    // Append message data
-                    if ( data != null ) currentEntry.Append( data.MessageSubject + " \t" );
-
-                    // Append sender and recipient, if present
-                    if ( data != null ) currentEntry.Append( data.Sender + " \t" );
-                    if ( data != null ) currentEntry.Append( data.Recipient + " \t" );
-
-                    // Append account name and type, if present
-                    if ( data != null ) currentEntry.Append( data.AccountName + " \t" );
-                    if ( data != null ) currentEntry.Append( data.AccountType + " \t" );
-
-                    // Append the entire line to the string builder for the entire log.
-                    allEntries.AppendLine( currentEntry.ToString().ToOneLine( ";" ) );
+                    msg = data.LogMessage;
                 }
+                currentEntry.Append( msg + " \t" );
+
+                // Append message data
+                if ( data != null ) currentEntry.Append( data.MessageSubject + " \t" );
+
+                // Append sender and recipient, if present
+                if ( data != null ) currentEntry.Append( data.Sender + " \t" );
+                if ( data != null ) currentEntry.Append( data.Recipient + " \t" );
+
+                // Append account name and type, if present
+                if ( data != null ) currentEntry.Append( data.AccountName + " \t" );
+                if ( data != null ) currentEntry.Append( data.AccountType + " \t" );
+
+                // Append the entire line to the string builder for the entire log.
+                allEntries.AppendLine( currentEntry.ToString().ToOneLine( ";" ) );
             }
 
             // Set data to clipboard.
