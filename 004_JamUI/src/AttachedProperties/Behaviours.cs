@@ -31,16 +31,16 @@ namespace Jam.UI.AttachedProperties
         {
             // Only a DataGridRow gets the handler; on any other element the value is stored and
             // has no effect.
-            var RowControl = pDependencyObject as DataGridRow;
+            var rowControl = pDependencyObject as DataGridRow;
 
-            if (RowControl == null)
+            if (rowControl == null)
                 return;
 
             if (pEvent.NewValue != null)
             {
                 // A change from one command to another keeps the handler already added.
                 if (pEvent.OldValue == null)
-                    RowControl.AddHandler(
+                    rowControl.AddHandler(
                         Control.MouseDoubleClickEvent,
                         new RoutedEventHandler(DataGridMouseDoubleClick));
                 return;
@@ -48,7 +48,7 @@ namespace Jam.UI.AttachedProperties
 
             // A new delegate to the same static method compares equal, so this removes the handler
             // added above when the command is set to null.
-            RowControl.RemoveHandler(
+            rowControl.RemoveHandler(
                 Control.MouseDoubleClickEvent,
                 new RoutedEventHandler(DataGridMouseDoubleClick));
         }
@@ -57,7 +57,7 @@ namespace Jam.UI.AttachedProperties
         {
             var dataGridRow = pSender as DataGridRow;
 
-            ICommand doubleClickCommand = default(ICommand);
+            ICommand doubleClickCommand;
 
             if (dataGridRow == null)
                 return;

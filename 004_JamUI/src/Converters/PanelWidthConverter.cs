@@ -13,7 +13,7 @@ namespace Jam.UI.Converters
 
         #region Methods
 
-        public object Convert(object pValue, Type pTargetType, object pPArameter, CultureInfo pCulture)
+        public object Convert(object pValue, Type pTargetType, object pParameter, CultureInfo pCulture)
         {
             // Unboxing requires an actual boxed double, as the declared ValueConversion says.
             var lValue = (double)pValue;
@@ -25,7 +25,7 @@ namespace Jam.UI.Converters
 
 
 
-        public object ConvertBack(object pValue, Type pTargetType, object pPArameter, CultureInfo pCulture)
+        public object ConvertBack(object pValue, Type pTargetType, object pParameter, CultureInfo pCulture)
         {
             throw new InvalidOperationException("Converter can only convert from double to a negative value of the double value");
         }

@@ -4,7 +4,6 @@ namespace Jam.UI.Logging
   using System.Collections.Generic;
   using System.Collections.ObjectModel;
   using System.ComponentModel;
-  using System.Diagnostics;
   using System.Diagnostics.Eventing.Reader;
   using System.IO;
   using System.Linq;
@@ -72,7 +71,7 @@ namespace Jam.UI.Logging
 
     private Visibility m_ShowFilter;
     private ICommand m_ToggleWatcherCommand;
-    private bool m_disposed;
+    private bool m_Disposed;
 
     #endregion
 
@@ -375,7 +374,6 @@ namespace Jam.UI.Logging
           {
             using (new CursorSwitch())
             {
-              Stopwatch stopWatch = Stopwatch.StartNew();
               // Clearing before adding keeps exactly one grouping level even if groups were
               // already present.
               this.CollectionViewSourceEntries.GroupDescriptions.Clear();
@@ -401,7 +399,7 @@ namespace Jam.UI.Logging
         {
           this.m_LogLoadSize = value;
           this.OnPropertyChanged(() => this.LogLoadSize);
-          this.LoadNextEntires();
+          this.LoadEntriesUpToLogLoadSize();
         }
       }
     }
@@ -618,7 +616,7 @@ namespace Jam.UI.Logging
 
     #endregion
 
-    #region Methodes
+    #region Methods
 
     public void FullRefresh()
     {
@@ -626,7 +624,7 @@ namespace Jam.UI.Logging
       if (this.EventLogHandler == null)
         return;
       this.EventLogHandler.ResetEventLogReader();
-      this.LoadNextEntires();
+      this.LoadEntriesUpToLogLoadSize();
     }
 
     public void LoadEntriesFromXML(string pFilename)
@@ -650,7 +648,7 @@ namespace Jam.UI.Logging
     }
 
     /// <summary>
-    /// Unlike LoadNextEntires, this reads the full LogLoadSize count whatever is already loaded.
+    /// Unlike LoadEntriesUpToLogLoadSize, this reads the full LogLoadSize count whatever is already loaded.
     /// </summary>
     public void ReadMaxEventLog()
     {
@@ -659,7 +657,7 @@ namespace Jam.UI.Logging
 
     protected virtual void Dispose(bool pDisposing)
     {
-      if (!this.m_disposed)
+      if (!this.m_Disposed)
       {
         // Only the explicit Dispose path touches the managed handler, if one was created, and
         // the timer. The finalizer path skips them.
@@ -669,7 +667,7 @@ namespace Jam.UI.Logging
             this.m_EventLogHandler.Dispose();
           this.m_PendingEntriesTimer.Stop();
         }
-        this.m_disposed = true;
+        this.m_Disposed = true;
       }
     }
 
@@ -707,7 +705,6 @@ namespace Jam.UI.Logging
         // shown.
         this.AllDetailsLoaded = false;
 
-        Stopwatch stopWatch = Stopwatch.StartNew();
         // The view wraps the handler's Entries list itself, so later additions and removals show
         // up on Refresh without building a new view.
         ICollectionView tmpView = new ListCollectionView(this.EventLogHandler.Entries);
@@ -719,7 +716,6 @@ namespace Jam.UI.Logging
         // The filter is set on every rebuilt view so a new view does not drop the current message
         // filter.
         tmpView.Filter = this.ApplyFilter;
-        stopWatch.Restart();
         this.CollectionViewSourceEntries = tmpView;
       }
       else if (pE.ReferencedObject != null)
@@ -765,7 +761,7 @@ namespace Jam.UI.Logging
       this.CollectionViewSourceEntries.Refresh();
     }
 
-    private void LoadNextEntires()
+    private void LoadEntriesUpToLogLoadSize()
     {
       // Only the shortfall between the chosen size and what is already held is read. For example,
       // a size whose value is 5000 with 1200 entries loaded reads 3800. Choosing a smaller size

@@ -1,6 +1,6 @@
 using Jam.ComponentModel;
 
-    namespace Jam.UI.Logging
+namespace Jam.UI.Logging
 {
     /// <summary>
     /// Types of event log loading sizes

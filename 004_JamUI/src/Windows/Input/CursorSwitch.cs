@@ -17,7 +17,7 @@ namespace Jam.UI.Windows.Input
     public class CursorSwitch : IDisposable
     {
         private readonly Cursor m_OldCursor;
-        private bool m_disposed;
+        private bool m_Disposed;
 
         /// <summary>
         ///     Initializes a new instance of the <see cref="CursorSwitch" /> class.
@@ -65,11 +65,11 @@ namespace Jam.UI.Windows.Input
         {
             // The flag limits the restore to one run, so a second Dispose does not overwrite a
             // cursor set later. The finalizer runs off the UI thread and leaves the cursor alone.
-            if (!m_disposed && disposing) {
+            if (!m_Disposed && disposing) {
                 Mouse.OverrideCursor = m_OldCursor;
             }
 
-            m_disposed = true;
+            m_Disposed = true;
         }
     }
 }
