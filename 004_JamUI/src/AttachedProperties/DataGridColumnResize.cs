@@ -196,7 +196,7 @@ namespace Jam.UI.AttachedProperties
             {
                 get
                 {
-                    return IsStatic ? 0 : Mulitplier * 100;
+                    return IsStatic ? 0 : Multiplier * 100;
                 }
             }
 
@@ -205,7 +205,7 @@ namespace Jam.UI.AttachedProperties
             /// unparsable "x*" share space like "*"; so does a null Width, which fails the numeric
             /// parse and is proportional.
             /// </summary>
-            public double Mulitplier
+            public double Multiplier
             {
                 get
                 {
@@ -323,25 +323,20 @@ namespace Jam.UI.AttachedProperties
                 if (w == 0)
                     return;
 
-                var g = m_Element;
-
-                if (null == g)
-                    return;
-
                 // Free space is the grid width minus fixed columns and columns without a behavior,
                 // less cMargin. Example: a 600 px grid with a 150 px fixed column and a 40 px
                 // plain column leaves 600 - 190 - 10 = 400 px.
-                var allowable = w - GetAllocatedSpace(g);
+                var allowable = w - GetAllocatedSpace(m_Element);
                 allowable -= cMargin;
 
                 // The total covers every column with a behavior; fixed columns add 0 percent. If
                 // every column is fixed the total is 0, and only the fixed branch of SetWidth is
                 // taken, so no division happens.
-                var p = DataGridColumnResizeBehaviors(g).Sum(x=>x.Percentage);
+                var totalPercentage = DataGridColumnResizeBehaviors(m_Element).Sum(x=>x.Percentage);
 
-                foreach (var item in DataGridColumnResizeBehaviors(g))
+                foreach (var item in DataGridColumnResizeBehaviors(m_Element))
                 {
-                    item.SetWidth(allowable, p);
+                    item.SetWidth(allowable, totalPercentage);
                 }
             }
 

@@ -151,9 +151,7 @@ public class HyperlinkTextBehavior : Behavior<TextBlock>
 					}
 				}
 
-			// Equals Text.Substring(lLastIndex); for Text of length 20 with lLastIndex 12 this
-			// takes the last 8 characters.
-			string lRightOver = Text.Substring( Text.Length - ( Text.Length - lLastIndex ) );
+			string lRightOver = Text.Substring( lLastIndex );
 
 			if ( !FindPathMatches( lRightOver ) )
 				AssociatedObject.Inlines.Add( lRightOver );
@@ -198,7 +196,7 @@ public class HyperlinkTextBehavior : Behavior<TextBlock>
 				}
 			}
 
-		string lRightOver = pText.Substring( pText.Length - ( pText.Length - lLastIndex ) );
+		string lRightOver = pText.Substring( lLastIndex );
 
 		AssociatedObject.Inlines.Add( lRightOver );
 

@@ -52,7 +52,7 @@ namespace Jam.UI.Controls
         }
 
         // Is the Label to be shown?
-        public bool FilePathLableVisible => FilePathLabel.IsNotNullOrEmpty();
+        public bool FilePathLabelVisible => FilePathLabel.IsNotNullOrEmpty();
 
         // Is the Folder-Select-GUI allowed to create a new Folder?
         public bool ShowNewFolderButton
@@ -133,9 +133,7 @@ namespace Jam.UI.Controls
          */
         public void OpenFolderDialogButtonClick(object pSender, RoutedEventArgs pEvent)
         {
-            System.Windows.Forms.FolderBrowserDialog lDialog;
-
-            lDialog = new System.Windows.Forms.FolderBrowserDialog();
+            var lDialog = new System.Windows.Forms.FolderBrowserDialog();
             lDialog.Description = FolderDialogDescription;
             // A null or empty root leaves the dialog's default start location in place.
             lDialog.SelectedPath = FolderDialogRoot;
@@ -183,13 +181,13 @@ namespace Jam.UI.Controls
 
             // Length of the part up to and including the last separator; for "C:\Data\Pro" it is
             // 8, so lPath is "C:\Data\" and lDirChoice is "Pro".
-            int SearchLength = FilePath.LastIndexOf(Path.DirectorySeparatorChar.ToString(System.Globalization.CultureInfo.CurrentCulture), StringComparison.OrdinalIgnoreCase) + 1;
+            int lSearchLength = FilePath.LastIndexOf(Path.DirectorySeparatorChar.ToString(System.Globalization.CultureInfo.CurrentCulture), StringComparison.OrdinalIgnoreCase) + 1;
             // Zero means the text has no separator, so there is no parent folder to search and Tab
             // keeps its normal behaviour.
-            if (SearchLength > 0) // Folder muss existieren
+            if (lSearchLength > 0) // Folder muss existieren
             {
-                string lPath = FilePath.Substring(0, SearchLength);
-                string lDirChoice = FilePath.Substring(SearchLength, FilePath.Length - SearchLength);
+                string lPath = FilePath.Substring(0, lSearchLength);
+                string lDirChoice = FilePath.Substring(lSearchLength, FilePath.Length - lSearchLength);
 
                 if (Directory.Exists(lPath))
                 {

@@ -55,7 +55,7 @@ namespace Jam.UI.Controls
 
         public object CommandParameter
         {
-            get { return (object)GetValue(cCommandParameterProperty); }
+            get { return GetValue(cCommandParameterProperty); }
             set { SetValue(cCommandParameterProperty, value); }
         }
 

@@ -28,7 +28,7 @@ namespace Jam.UI.Controls
     /// Turns a zoom factor into the overlay's font size, so the percentage text grows and shrinks
     /// with the zoom.
     /// </summary>
-    private readonly Jam.UI.Converters.ZoomToFontSizeConverter m_ZoomConverter = new ZoomToFontSizeConverter();
+    private readonly ZoomToFontSizeConverter m_ZoomConverter = new ZoomToFontSizeConverter();
     private ZoomOverlayAdorner m_Adorner;
     private AdornerLayer m_AdornerLayer;
 
@@ -431,10 +431,9 @@ namespace Jam.UI.Controls
      {
       this.ShowAdorner();
      }
-      double newScale;
       // Only the sign of Delta matters: one wheel notch and a fast scroll both move by one
       // SteppingValue. For example, 1.0 with step 0.1 and Maximum 1.05 gives 1.05.
-      newScale = this.Value + (pArgs.Delta > 0 ? this.SteppingValue : -this.SteppingValue);
+      double newScale = this.Value + (pArgs.Delta > 0 ? this.SteppingValue : -this.SteppingValue);
       newScale = newScale < this.Maximum ? newScale : this.Maximum;
       // The Minimum clamp runs last, so if Minimum is greater than Maximum, Minimum wins.
       newScale = newScale > this.Minimum ? newScale : this.Minimum;
@@ -533,7 +532,7 @@ namespace Jam.UI.Controls
 
       // P0 multiplies by 100 and uses the current culture, so a value of 1.25 shows as 125 percent
       // with that culture's percent format.
-      string text = StringExtensions.FormatString("Textzoom: {0:P0}", new object[] { this.Value });
+      string text = "Textzoom: {0:P0}".FormatString(this.Value);
       double fontSize = (double)this.m_ZoomConverter.Convert(this.Value, typeof(double), null, CultureInfo.CurrentCulture);
       this.m_Adorner.Update(text, fontSize);
     }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Windows;
 using System.Windows.Input;
 
@@ -33,7 +32,7 @@ namespace Jam.UI.Presentation {
 
 				return m_HelpFile;
 			}
-			set { bool isFile = File.Exists(value); m_HelpFile = value; }
+			set { m_HelpFile = value; }
 		}
 
 
