@@ -55,8 +55,7 @@ namespace Jam.WcfSpamd
         {
             var sMail = Encoding.UTF8.GetString(pMail);
             SpamDTest sdTest = new SpamDTest();
-            SpamTestResults stResults = sdTest.Scan(sMail);
-            return stResults;
+            return sdTest.Scan(sMail);
         }
         public void ShutdownApplication()
         {
