@@ -24,6 +24,6 @@ namespace SpamUtils {
         public const string UnWhitelist_FromValueName = "unwhitelist_from";
         public const string UserPrefsName = "user_prefs";
         public const string Whitelist_FromValueName = "whitelist_from";
-        public const string WhitleListRuleReport = "USER_IN_WHITELIST";
+        public const string WhitelistRuleReport = "USER_IN_WHITELIST";
     }
 }

@@ -34,8 +34,8 @@ namespace SpamUtils
         {
         }
 
-        public SpamdTimeoutException(String pMessage, Exception pExecpt)
-            : base(pMessage, pExecpt)
+        public SpamdTimeoutException(String pMessage, Exception pInnerException)
+            : base(pMessage, pInnerException)
         {
         }
 
@@ -119,7 +119,7 @@ namespace SpamUtils
         /// <summary>
         /// Only asks the service to stop; does not wait for or check the outcome.
         /// </summary>
-        public static void StoppService()
+        public static void StopService()
         {
             Service.SimpleStopService(cSpamDServiceName);
         }
@@ -206,12 +206,12 @@ namespace SpamUtils
         /// <remarks>Documented 2005-09-22</remarks>
         [SuppressMessage("Microsoft.Usage", "CA1801:ReviewUnusedParameters", MessageId = "forget")]
         public bool? Learn(string pMail, bool pIsSpam,
-            bool pForgetbeforeTelling)
+            bool pForgetBeforeTelling)
         {
             // The same args object is reused for both calls; only the action changes between them.
             SpamAssassinTellArgs tellArgs = new SpamAssassinTellArgs();
             tellArgs.TextToCheck = pMail;
-            if (pForgetbeforeTelling)
+            if (pForgetBeforeTelling)
             {
                 tellArgs.SetAction(Jam.SpamUtils.TellAction.ForgetLearnedMessage);
                 // The result of the forget call is ignored; only the learn result is returned.
@@ -256,7 +256,7 @@ namespace SpamUtils
         {
             SpamTestResults r = new SpamTestResults();
             SpamAssassinProcessArgs args = new SpamAssassinProcessArgs();
-            args.TextToCheck = pMail.ToString();
+            args.TextToCheck = pMail;
             DateTime startTime = DateTime.Now;
             // Reconnect deadline: with the default 50000 ms timeout this is start + 25000 - 1000 =
             // start + 24000 ms.

@@ -12,15 +12,15 @@ namespace SpamUtils
     /// <summary>
     /// Sentinel score for a message that was not scanned; -24000 is far below any ordinary score.
     /// </summary>
-    private const double m_ScanErrorScore = -24000;
+    private const double cScanErrorScore = -24000;
 
-    private string m_scannedHeader = string.Empty;
-    private string m_scannedMail = string.Empty;
+    private string m_ScannedHeader = string.Empty;
+    private string m_ScannedMail = string.Empty;
     /// <summary>
     /// Starts at the error score so an unfilled result reads as a scan failure.
     /// </summary>
-    private double m_score = m_ScanErrorScore;
-    private string m_testHits = string.Empty;
+    private double m_Score = cScanErrorScore;
+    private string m_TestHits = string.Empty;
 
     ///<summary>
     /// Sets itself to default values
@@ -34,7 +34,7 @@ namespace SpamUtils
     [DataMember]
     public static double ScanErrorScore
     {
-      get { return m_ScanErrorScore; }
+      get { return cScanErrorScore; }
     }
 
     ///<summary>
@@ -44,9 +44,9 @@ namespace SpamUtils
     [DataMember]
     public string ScannedHeader
     {
-      get { return m_scannedHeader; }
+      get { return m_ScannedHeader; }
       // The stored value is the decoded form, so the getter never returns the raw encoded header.
-      set { m_scannedHeader = MailHelpers.DecodeHeaderValue( value, false ); }
+      set { m_ScannedHeader = MailHelpers.DecodeHeaderValue( value, false ); }
     }
 
     ///<summary>
@@ -57,16 +57,16 @@ namespace SpamUtils
     [DataMember]
     public string ScannedMail
     {
-      get { return m_scannedMail; }
-      set { m_scannedMail = value; }
+      get { return m_ScannedMail; }
+      set { m_ScannedMail = value; }
     }
 
     /// <remarks>Documented by Dev03, 2008-04-20</remarks>
     [DataMember]
     public double Score
     {
-      get { return m_score; }
-      set { m_score = value; }
+      get { return m_Score; }
+      set { m_Score = value; }
     }
 
     /// <summary>
@@ -76,14 +76,14 @@ namespace SpamUtils
     [DataMember]
     public string TestHits
     {
-      get { return m_testHits; }
+      get { return m_TestHits; }
       set
       {
         // Decodes first, then starts a new line at each "* " item marker; the leading line break
         // left by the first marker is trimmed.
-        string test2 = MailHelpers.DecodeHeaderValue( value );
-        test2 = test2.Replace( "* ", Environment.NewLine ).TrimStart();
-        m_testHits = test2;
+        string lTestHits = MailHelpers.DecodeHeaderValue( value );
+        lTestHits = lTestHits.Replace( "* ", Environment.NewLine ).TrimStart();
+        m_TestHits = lTestHits;
       }
     }
 
@@ -94,10 +94,10 @@ namespace SpamUtils
     public void Reset()
     {
       // Restores the same defaults as the field initialisers, including the error score.
-      m_score = m_ScanErrorScore;
-      m_testHits = string.Empty;
-      m_scannedHeader = string.Empty;
-      m_scannedMail = string.Empty;
+      m_Score = cScanErrorScore;
+      m_TestHits = string.Empty;
+      m_ScannedHeader = string.Empty;
+      m_ScannedMail = string.Empty;
     }
   }
 }
