@@ -49,7 +49,7 @@ namespace SpamUtils
             {
                 // Raising only on a real change keeps repeated selections from Parse from firing
                 // Resets.
-                if (!(value == m_Selected))
+                if (value != m_Selected)
                 {
                     m_Selected = value;
                     OnPropertyChanged("Selected");

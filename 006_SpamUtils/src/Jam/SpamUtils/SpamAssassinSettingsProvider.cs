@@ -57,11 +57,11 @@ namespace Jam.SpamUtils
         private const string cRulesDir = "rules";
         /// <summary>
         /// These static caches are shared by every provider instance. LoadConfig clears only
-        /// m_UnWhiteList. m_AutowhiteListMerged is rebuilt only by ReloadAutoWhitelistMerged.
+        /// m_UnWhiteList. m_AutoWhitelistMerged is rebuilt only by ReloadAutoWhitelistMerged.
         /// </summary>
         private static string m_AutoWLPartialFile;
         private static StringCollectionEx m_UnWhiteList;
-        private static StringCollectionEx m_AutowhiteListMerged;
+        private static StringCollectionEx m_AutoWhitelistMerged;
         private string m_ConfigContent = string.Empty;
         private DateTime m_LastLoadDate = DateTime.Now;
         private string m_UsedConfig = string.Empty;
@@ -128,22 +128,22 @@ namespace Jam.SpamUtils
         {
             get
             {
-                if (m_AutowhiteListMerged != null)
+                if (m_AutoWhitelistMerged != null)
                 {
-                    return m_AutowhiteListMerged;
+                    return m_AutoWhitelistMerged;
                 }
                 // AutoWhitelist builds a new collection from the file on each call, so adding the
                 // partial entries here never changes that file.
-                m_AutowhiteListMerged = AutoWhitelist;
+                m_AutoWhitelistMerged = AutoWhitelist;
                 // Order matters: merge first, then sort, then drop every unwhitelisted entry from
                 // the combined list.
-                m_AutowhiteListMerged.AddRange(PartialAutoWhitelist.ToArray());
-                m_AutowhiteListMerged.Sort();
+                m_AutoWhitelistMerged.AddRange(PartialAutoWhitelist.ToArray());
+                m_AutoWhitelistMerged.Sort();
                 foreach (var unWl in (StringCollection)UnWhitelist)
                 {
-                    ((StringCollection)m_AutowhiteListMerged).Remove(unWl);
+                    ((StringCollection)m_AutoWhitelistMerged).Remove(unWl);
                 }
-                return m_AutowhiteListMerged;
+                return m_AutoWhitelistMerged;
             }
         }
 
@@ -208,7 +208,7 @@ namespace Jam.SpamUtils
         [SuppressMessage("Microsoft.Interoperability", "CA1407:AvoidStaticMembersInComVisibleTypes")]
         public static StringCollectionEx ReloadAutoWhitelistMerged()
         {
-            m_AutowhiteListMerged = null;
+            m_AutoWhitelistMerged = null;
             return AutoWhitelistMerged;
         }
 
@@ -440,10 +440,10 @@ namespace Jam.SpamUtils
             throw new NotImplementedException();
         }
 
-        private static void AppendConfigDescription(string pDescription, ref string pConfigcontent)
+        private static void AppendConfigDescription(string pDescription, ref string pConfigContent)
         {
             // A blank line comes before each description comment.
-            pConfigcontent = pConfigcontent + Environment.NewLine + "# " + pDescription + Environment.NewLine;
+            pConfigContent = pConfigContent + Environment.NewLine + "# " + pDescription + Environment.NewLine;
         }
 
         /// <summary>
@@ -586,9 +586,7 @@ namespace Jam.SpamUtils
             // #\$ => hash and dollar sign, marks a non spamassassin setting
             // \s => single whitespace
             // [^#\r\n]* => everything which is not a hash "#" or one of "\r\n"
-            var content = ReadConfigValue(@"^\s*#\$\s*" + pValueName + @"\s([^#\r\n]*)", pConfigContent);
-
-            return content;
+            return ReadConfigValue(@"^\s*#\$\s*" + pValueName + @"\s([^#\r\n]*)", pConfigContent);
         }
 
         private static string ReadSAConfigValue(string pValueName, string pConfigContent)
@@ -691,13 +689,14 @@ namespace Jam.SpamUtils
             // Removes a version line in the first place together with its line break, then puts
             // the version line in its place; any other first line stays below the new one.
             var lineEnd = pConfigFileContent.IndexOf(Environment.NewLine, StringComparison.Ordinal);
-            var builder2 = GetSAConfigVersion(pConfigFileContent) < 0 ? builder : builder.Remove(0, lineEnd < 0 ? pConfigFileContent.Length : lineEnd + Environment.NewLine.Length);
-            return builder2.Insert(0, "#$ JAMConfigVersion " + pVersion.ToString(CultureInfo.CurrentCulture) + Environment.NewLine).ToString();
+            if (GetSAConfigVersion(pConfigFileContent) >= 0)
+                builder.Remove(0, lineEnd < 0 ? pConfigFileContent.Length : lineEnd + Environment.NewLine.Length);
+            return builder.Insert(0, "#$ JAMConfigVersion " + pVersion.ToString(CultureInfo.CurrentCulture) + Environment.NewLine).ToString();
         }
 
         [SuppressMessage("Microsoft.Interoperability", "CA1407:AvoidStaticMembersInComVisibleTypes")]
         [SuppressMessage("Microsoft.Design", "CA1045:DoNotPassTypesByReference", MessageId = "2#")]
-        private static void WriteConfig(string pValueName, string pValue, ref string pConfigcontent)
+        private static void WriteConfig(string pValueName, string pValue, ref string pConfigContent)
         {
             // A null value leaves the setting untouched. An empty string is still written.
             if (pValue == null)
@@ -714,7 +713,7 @@ namespace Jam.SpamUtils
                 pValue = StringUtils.Replace(pValue, StringUtils.InvisibleSeparatorChars, cSplitSeparator[0]);
                 // Matches an existing "#$ name" line at any indentation. Everything up to a "#" or
                 // the line end is replaced.
-                WriteConfigValue(pValueName, pValue, @"^\s*#\$\s*" + pValueName + @"\s[^#\r\n]*", "#$ " + pValueName + " " + pValue, ref pConfigcontent);
+                WriteConfigValue(pValueName, pValue, @"^\s*#\$\s*" + pValueName + @"\s[^#\r\n]*", "#$ " + pValueName + " " + pValue, ref pConfigContent);
                 return;
             }
 
@@ -724,7 +723,7 @@ namespace Jam.SpamUtils
                 case "whitelist_from":
                 case "blacklist_from":
                 {
-                    WriteConfigValues(pValueName, pValue, ref pConfigcontent);
+                    WriteConfigValues(pValueName, pValue, ref pConfigContent);
                     return;
                 }
                 case cRawbody__JAM__SP2E_BodyWordWLRule:
@@ -778,45 +777,45 @@ namespace Jam.SpamUtils
 
                     // The same pattern is written both as the rawbody rule and as the Subject
                     // header rule, which keeps the two in step.
-                    WriteConfigValue(configValueName[0], configValueName, sbConfig.ToString(), "rawbody " + configValueName[1] + "([^#\\r\\n]*)", "rawbody " + configValueName[1] + " " + sbConfig, ref pConfigcontent);
+                    WriteConfigValue(configValueName[0], configValueName, sbConfig.ToString(), "rawbody " + configValueName[1] + "([^#\\r\\n]*)", "rawbody " + configValueName[1] + " " + sbConfig, ref pConfigContent);
                     WriteConfigValue("header",
                                      new[]
                                      {
                                          "header", "SP2E_HeaderWordWLRule", "Subject", "=~"
-                                     }, sbConfig.ToString(), "header SP2E_HeaderWordWLRule Subject =~([^#\\r\\n]*)", "header SP2E_HeaderWordWLRule Subject =~ " + sbConfig, ref pConfigcontent);
+                                     }, sbConfig.ToString(), "header SP2E_HeaderWordWLRule Subject =~([^#\\r\\n]*)", "header SP2E_HeaderWordWLRule Subject =~ " + sbConfig, ref pConfigContent);
                     return;
                 }
             }
 
             // The generic form is the keyword, then each extra name part followed by a space, then
             // the value.
-            WriteConfigValue(configValueName[0], configValueName, pValue, @"^\s*" + configValueName[0] + valueConditionRegexNames + @"\s[^#\r\n]*", configValueName[0] + " " + valueConditionNames + pValue, ref pConfigcontent);
+            WriteConfigValue(configValueName[0], configValueName, pValue, @"^\s*" + configValueName[0] + valueConditionRegexNames + @"\s[^#\r\n]*", configValueName[0] + " " + valueConditionNames + pValue, ref pConfigContent);
         }
 
-        private static void WriteConfigValue(string pValueName, string pValue, string pRegExpr, string pReplacement, ref string pConfigcontent)
+        private static void WriteConfigValue(string pValueName, string pValue, string pRegExpr, string pReplacement, ref string pConfigContent)
         {
-            WriteConfigValue(pValueName, new[] {string.Empty}, pValue, pRegExpr, pReplacement, ref pConfigcontent);
+            WriteConfigValue(pValueName, new[] {string.Empty}, pValue, pRegExpr, pReplacement, ref pConfigContent);
         }
 
-        private static void WriteConfigValue(string pValueName, string[] pValueNameConditions, string pValue, string pRegExpr, string pReplacement, ref string pConfigcontent)
+        private static void WriteConfigValue(string pValueName, string[] pValueNameConditions, string pValue, string pRegExpr, string pReplacement, ref string pConfigContent)
         {
             // existing values are replaced in place, new values are appended at the end of the config file
-            if (Regex.IsMatch(pConfigcontent, pRegExpr, RegexOptions.IgnoreCase | RegexOptions.Multiline))
+            if (Regex.IsMatch(pConfigContent, pRegExpr, RegexOptions.IgnoreCase | RegexOptions.Multiline))
             {
                 // Every matching line is replaced, so repeated lines all receive the new value.
-                pConfigcontent = Regex.Replace(pConfigcontent, pRegExpr, pReplacement, RegexOptions.IgnoreCase | RegexOptions.Multiline);
+                pConfigContent = Regex.Replace(pConfigContent, pRegExpr, pReplacement, RegexOptions.IgnoreCase | RegexOptions.Multiline);
             }
             else
             {
                 var prefix = string.Empty;
                 if (pValueName.StartsWith(cNonSAValuePrefix, StringComparison.OrdinalIgnoreCase)) // jam (non spamassassin) setting value
                 {
-                    AppendConfigDescription(pValueName + " (non spamassin value)", ref pConfigcontent);
+                    AppendConfigDescription(pValueName + " (non spamassin value)", ref pConfigContent);
                     prefix = "#$ ";
                 }
                 else
                 {
-                    AppendConfigDescription(pValueName, ref pConfigcontent);
+                    AppendConfigDescription(pValueName, ref pConfigContent);
                 }
 
                 var valueConditionNames = new StringBuilder();
@@ -826,24 +825,24 @@ namespace Jam.SpamUtils
                 {
                     valueConditionNames.Append(string.IsNullOrEmpty(pValueNameConditions[i]) ? string.Empty : pValueNameConditions[i] + " ");
                 }
-                pConfigcontent = pConfigcontent + prefix + pValueName + " " + valueConditionNames + pValue + Environment.NewLine;
+                pConfigContent = pConfigContent + prefix + pValueName + " " + valueConditionNames + pValue + Environment.NewLine;
             }
         }
 
-        private static void WriteConfigValues(string pValueName, string pValues, ref string pConfigcontent)
+        private static void WriteConfigValues(string pValueName, string pValues, ref string pConfigContent)
         {
             // Deleting first means an empty list removes the setting completely, including its
             // description.
-            DeleteValue(pValueName, ref pConfigcontent);
+            DeleteValue(pValueName, ref pConfigContent);
 
             if (string.IsNullOrEmpty(pValues.Trim()))
             {
                 return;
             }
 
-            AppendConfigDescription(pValueName, ref pConfigcontent);
+            AppendConfigDescription(pValueName, ref pConfigContent);
 
-            var sbConfigContent = new StringBuilder(pConfigcontent);
+            var sbConfigContent = new StringBuilder(pConfigContent);
             // The split is on '\n' and on the marker that joins list items. Trim then drops the '\r'
             // left over from CRLF line breaks.
             var arrValues = pValues.Split(new[] {"\n", cSplitSeparator[0]}, StringSplitOptions.None);
@@ -851,7 +850,7 @@ namespace Jam.SpamUtils
             {
                 sbConfigContent.AppendLine(pValueName + " " + ln.Trim());
             }
-            pConfigcontent = sbConfigContent.ToString();
+            pConfigContent = sbConfigContent.ToString();
         }
 
         private void AddFixValues()
